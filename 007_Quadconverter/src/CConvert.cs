@@ -93,7 +93,7 @@ namespace Quadconverter {
 					if(fdev.device!=null){
 						foreach(CSlot slot in fdev.device.tplToslotIDs.Keys){
 							// Both plain and text communication objects use the same KO id space.
-							if (slot.type == CSlot.Slottype.st_co || slot.type == CSlot.Slottype.st_ko_text){
+							if (slot.type == CSlot.Slottype.st_ko_num || slot.type == CSlot.Slottype.st_ko_text){
 								// An internal KO with no line in the lookup list gets no user
 								// groups and is logged as fatal, and the walk goes on.
 								if (internalToExternalKOs.ContainsKey(fdev.device.tplToslotIDs[slot])){
@@ -242,7 +242,7 @@ namespace Quadconverter {
 							else timerToUsergroups[dev.timer_id] = (room.devicesToUsergroup[dev] & room.usergroup & _f.usergroup & _usergroup);
 					}
 					foreach (CSlot slot in dev.tplToslotIDs.Keys){
-						if (slot.type == CSlot.Slottype.st_co || slot.type == CSlot.Slottype.st_ko_text){
+						if (slot.type == CSlot.Slottype.st_ko_num || slot.type == CSlot.Slottype.st_ko_text){
 							if (internalToExternalKOs.ContainsKey(dev.tplToslotIDs[slot])){
 								Int64 id = internalToExternalKOs[dev.tplToslotIDs[slot]];
 								if (KOsToUsergroups.ContainsKey(id))

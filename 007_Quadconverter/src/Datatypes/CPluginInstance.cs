@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Quadconverter.Datatypes.TemplateParameters;
 
 namespace Quadconverter.Datatypes
 {

@@ -701,9 +701,9 @@ namespace Quadconverter.OutputFiles
                 {
                     xOut.WriteStartElement("connect");
                     xOut.WriteAttributeString("slot", slot.id);
-                    // Slots of type bool_ko or st_ko_text connect to a tag. All other slot types
+                    // Slots of type st_ko_num or st_ko_text connect to a tag. All other slot types
                     // connect by id.
-                    if (slot.type == CSlot.Slottype.bool_ko || slot.type == CSlot.Slottype.st_ko_text)
+                    if (slot.type == CSlot.Slottype.st_ko_num || slot.type == CSlot.Slottype.st_ko_text)
                     {
                         xOut.WriteAttributeString("tag", device.tplToslotIDs[slot].ToString());
                     }
