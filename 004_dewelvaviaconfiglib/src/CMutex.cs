@@ -50,9 +50,7 @@ namespace de.welvavia.config_lib {
 		    try {
 		        _mutex = new Mutex(true, _key, out createdNew);
 		        if(createdNew) {
-		        	// The creating thread already owns the mutex, so this wait succeeds at once
-		        	// and raises the ownership count. Free releases it only once.
-		        	_mutex.WaitOne();
+		        	// initiallyOwned: the creating thread owns it once, as often as Free releases it
 		        	return true;
         		}
 		    }

@@ -8,9 +8,9 @@ using ICSharpCode.SharpZipLib.Zip;
 namespace de.welvavia.config_lib {
 
 	public enum EPlugInType {
-		Template,
-		PlugIn,
-		MenuImage
+		eTemplate,
+		ePlugIn,
+		eIcon
 	}
 
 	/// <summary>
@@ -129,9 +129,9 @@ namespace de.welvavia.config_lib {
             if(File.Exists(_filename) == false) return null;
             
             CBasePlugIn tpl = null;
-            if(_type == EPlugInType.PlugIn) tpl = new CPluginTemplate();
-            else if (_type == EPlugInType.Template) tpl = new CDeviceTemplate();
-            else if(_type == EPlugInType.MenuImage) tpl = new CMenuImagePackage();
+            if(_type == EPlugInType.ePlugIn) tpl = new CPluginTemplate();
+            else if (_type == EPlugInType.eTemplate) tpl = new CDeviceTemplate();
+            else if(_type == EPlugInType.eIcon) tpl = new CMenuImagePackage();
             else return null;
             
             try {
@@ -175,12 +175,12 @@ namespace de.welvavia.config_lib {
                 CTranslate.Lng.Open(Path.Combine(path, "config_lang.xml"));
                 tpl.Name = CTranslate.Lng.Translate(tpl.LngKey);
                 
-                if(_type == EPlugInType.Template && tpl is CDeviceTemplate) {
+                if(_type == EPlugInType.eTemplate && tpl is CDeviceTemplate) {
                     // All other data
                     string uif = Path.Combine(path, "interface.xml");
                     readTemplateInterface(tpl as CDeviceTemplate, uif);
                 }
-				else if(_type == EPlugInType.PlugIn && tpl is CPluginTemplate) {
+				else if(_type == EPlugInType.ePlugIn && tpl is CPluginTemplate) {
 					string uif = Path.Combine(path, "interface.xml");
 					readPluginInterface(tpl as CPluginTemplate, uif);
 				}
