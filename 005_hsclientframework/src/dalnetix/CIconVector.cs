@@ -7,7 +7,7 @@ using System.Windows.Markup;
 using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
 
-namespace dalnetix
+namespace hs_client_framework
 {
 	/// <summary>
 	/// Icon placement read from XML attributes; values stay as strings and are parsed when the icon

@@ -6,7 +6,7 @@ using System.Windows.Markup;
 using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
 
-namespace dalnetix
+namespace hs_client_framework
 {
 	/// <summary>
 	/// Loads XAML icons from zip archives, caches their bytes by name and keeps a depot of built

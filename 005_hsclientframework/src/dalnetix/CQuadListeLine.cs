@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-namespace dalnetix
+namespace hs_client_framework
 {
 	/// <summary>
 	/// A list row drawn on its own canvas: background icon, pressed-state icon, up to two texts, a

@@ -2,7 +2,7 @@ using System.Globalization;
 using System.Windows.Interop;
 using System.Windows.Media;
 
-namespace dalnetix
+namespace hs_client_framework
 {
 	public class CTools
 	{

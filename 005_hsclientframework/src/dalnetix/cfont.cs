@@ -4,7 +4,7 @@ using System.Xml;
 
 using System.Windows.Media;
 
-namespace dalnetix
+namespace hs_client_framework
 {
     /// <summary>
     /// One font style read from a "font" element; colour defaults to white, shadow colour to black,

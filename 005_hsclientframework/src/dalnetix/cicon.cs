@@ -12,7 +12,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Windows;
 
-namespace dalnetix
+namespace hs_client_framework
 {
     public class CIconPixelData
     {

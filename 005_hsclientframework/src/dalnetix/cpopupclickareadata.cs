@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Xml;
 
-namespace dalnetix
+namespace hs_client_framework
 {
     public class CPopupClickAreaData
     {

@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows;
 
-namespace dalnetix
+namespace hs_client_framework
 {
     /// <summary>
     /// Raw attribute strings of a text element; parsing is left to CText.loadData so absent

@@ -5,7 +5,7 @@ using System.IO;
 using System.Xml;
 
 
-namespace dalnetix
+namespace hs_client_framework
 {
     public static class CTranslate
     {

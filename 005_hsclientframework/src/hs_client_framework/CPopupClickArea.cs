@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using CrestronXPanel.hs_client_framework;
 
 namespace hs_client_framework
 {
@@ -14,6 +13,26 @@ namespace hs_client_framework
     /// </summary>
     public class CPopupClickArea : Canvas
     {
+        /// <summary>
+        /// Key codes that popups give their click areas and get back in onKeyDown, in two forms
+        /// with the same values: OK 1, abort 2, left 3, right 4, joker 5, clear 6, digit n 10 + n.
+        /// </summary>
+        public enum ClickType
+        {
+            OK = 1,
+            ABORT = 2,
+            LEFT = 3,
+            RIGHT = 4,
+            JOKER = 5,
+            DIGIT = 10
+        }
+        public const int except_ok = (int)ClickType.OK;
+        public const int except_esc = (int)ClickType.ABORT;
+        public const int except_left = (int)ClickType.LEFT;
+        public const int except_right = (int)ClickType.RIGHT;
+        public const int except_clear = 6;
+        public const int except_digit = (int)ClickType.DIGIT;
+
         #region variables
         private int myKey = 0;
         private int myLeft = 0;
