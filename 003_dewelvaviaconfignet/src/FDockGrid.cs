@@ -213,7 +213,7 @@ namespace de.welvavia.config_net
 		{
 			cMyGrid1.HandleButtonClick(e);
 		}
-		private void cMyGrid1_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		private void cMyGrid1_PropertyChanged(object sender, VisualHint.SmartPropertyGrid.PropertyChangedEventArgs e)
 		{
 			object o = cMyGrid1.HandleChanged(e);
 			if (o != null)

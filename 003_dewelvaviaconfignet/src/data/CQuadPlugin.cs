@@ -199,7 +199,7 @@ namespace de.welvavia.config_net.data
         /// <summary>
         /// Ist das Plugin GIPC-freigegeben
         /// </summary>
-        [DataPropertyAttribute("#qdevice.gipc", 13, -1, "GIPC", "gipc", "#qdevice.gipc", true, new Attribute[] { new VisualHint.SmartPropertyGrid.PropertyValueDisplayedAsAttribute(new string[] { "", "" }) })]
+        [DataPropertyAttribute("#qdevice.gipc", 13, -1, "GIPC", "gipc", "#qdevice.gipc", true), VisualHint.SmartPropertyGrid.PropertyValueDisplayedAsAttribute(new string[] { "", "" })]
         public bool GIPC {
             get { return _GIPC; }
             set { _GIPC = value; }
