@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using de.welvavia.config_net.data;
-using de.welvavia.config_net.ui.tree;
 
 namespace de.welvavia.config_net
 {

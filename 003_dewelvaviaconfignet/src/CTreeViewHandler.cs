@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using de.welvavia.config_lib;
 using de.welvavia.config_net.data;
-using de.welvavia.config_net.ui.tree;
 
 namespace de.welvavia.config_net
 {

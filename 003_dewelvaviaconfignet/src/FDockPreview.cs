@@ -6,16 +6,9 @@ using System.IO;
 
 using System.Xml.Serialization;
 
-using WeifenLuo.WinFormsUI;
 using WeifenLuo.WinFormsUI.Docking;
 
 using de.welvavia.config_net.data;
-using de.welvavia.config_net.data.project;
-using de.welvavia.config_net.data.signals;
-using de.welvavia.config_net.data.variables;
-using de.welvavia.config_net.data.scripts;
-using de.welvavia.config_net.data.forms;
-using de.welvavia.config_net.data.graphics;
 using de.welvavia.config_lib;
 using de.welvavia.config_framework;
 

@@ -17,7 +17,7 @@ namespace de.welvavia.config_net.data
     /// </summary>
     public class CQuadDevice : CMetaObject 
     {
-        public static int DataType = 999005;
+        public const int DataType = 999005;
         private string _TimerID = string.Empty;
         private List<CQuadDeviceSlot> _Slots = new List<CQuadDeviceSlot>();
         private CQuadDeviceTemplate _Template;

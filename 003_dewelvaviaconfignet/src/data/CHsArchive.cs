@@ -9,7 +9,7 @@ namespace de.welvavia.config_net.data
   public class  CHsArchive: CMetaObject
   {
     // static ------------------------
-    public static int DataType = 16200;
+    public const int DataType = 16200;
     
     public static void CreateGrid(CHsArchive _obj, CMyGrid _grid)
     {

@@ -9,7 +9,7 @@ namespace de.welvavia.config_net.data
   public class  CHsArchiveItem:CMetaObject
   {
     // static ------------------------
-    public static int DataType = 16201;
+    public const int DataType = 16201;
 
     public static void CreateGrid(CHsArchiveItem _obj, CMyGrid _grid)
     {

@@ -24,7 +24,7 @@ namespace de.welvavia.config_net.data
 		/// <summary>
 		/// Must match DataTypes.HS_CAMARCHIVE.
 		/// </summary>
-		static public int DataType = 16100;
+		public const int DataType = 16100;
 
         private string _BufferSize = "";
         private string _Timeout = "";

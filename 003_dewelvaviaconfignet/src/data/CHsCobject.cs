@@ -216,7 +216,7 @@ namespace de.welvavia.config_net.data {
 	}
 
 	public class CHsCobjectEIB: CHsCobject {
-		public static int DataType = 11002;
+		public const int DataType = 11002;
 
 		private bool _SbC;
 		private bool _Scan;
@@ -311,7 +311,7 @@ namespace de.welvavia.config_net.data {
 	}
 
 	public class CHsCobjectInternal: CHsCobject {
-		public static int DataType = 11001;
+		public const int DataType = 11001;
 
 		/// <summary>
 		/// Builds the grid for an internal object: no remanent or flag rows.

@@ -1,5 +1,10 @@
 namespace de.welvavia.config_net.data {
 	public class CHsCobjectCentral: CMetaObject {
+		/// <summary>
+		/// Type of the central lines of the export, after the internal and bus objects (11001, 11002).
+		/// </summary>
+		public const int DataType = 11004;
+
 		private int _CObjectID;
 		private CHsCobjectEIB _CObject;
 

@@ -1,5 +1,10 @@
 namespace de.welvavia.config_net.data {
 	public class CHsCobjectWatch: CMetaObject {
+		/// <summary>
+		/// Type of the watch lines of the export, after the internal and bus objects (11001, 11002).
+		/// </summary>
+		public const int DataType = 11003;
+
 		private int _CObjectID;
 		private CHsCobjectEIB _CObject;
 

@@ -13,7 +13,7 @@ namespace de.welvavia.config_net.data
         /// <summary>
         /// Type id written in the first column of the project line.
         /// </summary>
-        public static int DataType = 16300; // Object Discription
+        public const int DataType = 16300; // Object Discription
 
         private string _BufferSize = "";
         private string _UID = "";
@@ -74,7 +74,7 @@ namespace de.welvavia.config_net.data
         /// <summary>
         /// Type id of an entry inside a message archive.
         /// </summary>
-        public static int DataType = 16301; // Object Discription
+        public const int DataType = 16301; // Object Discription
 
         //**********************************************************
         // 

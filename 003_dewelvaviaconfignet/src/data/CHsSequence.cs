@@ -10,7 +10,7 @@ namespace de.welvavia.config_net.data
     /// </summary>
     public class CHsSequence : CMetaObject
     {
-        public static int DataType = 19001;
+        public const int DataType = 19001;
 
         public static void CreateGrid(CHsSequence _obj, CMyGrid _grid)
         {

@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using System.Xml;
 using de.welvavia.config_framework;
 using de.welvavia.config_lib;
-using de.welvavia.config_net.config.project;
-using de.welvavia.config_net.config;
 
 namespace de.welvavia.config_net.data
 {

@@ -15,7 +15,7 @@ namespace de.welvavia.config_net.data
         private string _Menu = string.Empty;
         private string _Roomlist = string.Empty;
 
-        public static int DataType = 999016;
+        public const int DataType = 999016;
 
         public static void CreateGrid(CQuadBgImages _obj, CMyGrid _grid, CMetaObjectCollection _col)
         {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Xml;
 using VisualHint.SmartPropertyGrid;
 using de.welvavia.config_lib;
-using de.welvavia.config_net.keyboard;
 using de.welvavia.config_net.ui.dialog;
 using de.welvavia.config_net.ui.extra;
 using de.welvavia.config_net.ui.grid;
@@ -16,7 +15,7 @@ namespace de.welvavia.config_net.data {
   public class CQuadFunction : CQuadUseGIPC {
     //--------------------------------------------------------------------------
     // static
-    public static int DataType = 999009;
+    public const int DataType = 999009;
 
     //--------------------------------------------------------------------------
     public static void CreateGrid( CQuadFunction _obj, CMyGrid _grid, CMetaObjectCollection _col ) {
@@ -378,7 +377,7 @@ namespace de.welvavia.config_net.data {
   public class CQuadDesigns : CMetaObject {
     //--------------------------------------------------------------------------
     // static
-    public static int DataType = 999020;
+    public const int DataType = 999020;
 
     //--------------------------------------------------------------------------
     public static void CreateGrid( CQuadDesigns _obj, CMyGrid _grid, CMetaObjectCollection _col ) {

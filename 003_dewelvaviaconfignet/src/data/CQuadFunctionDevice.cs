@@ -19,7 +19,7 @@ namespace de.welvavia.config_net.data
         /// <summary>
         /// Type key passed to CreateItem when new function devices are created.
         /// </summary>
-        public static int DataType = 999010;
+        public const int DataType = 999010;
 
         // -------------------------------------------------------------
 

@@ -12,7 +12,7 @@ namespace de.welvavia.config_net.data
     /// </summary>
     public class CQuadGIPC : CMetaObject
     {
-        public static int DataType = 999019;
+        public const int DataType = 999019;
 
         #region MY
         private bool _Use = false;

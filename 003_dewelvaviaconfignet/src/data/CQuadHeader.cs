@@ -13,7 +13,7 @@ namespace de.welvavia.config_net.data
     /// </summary>
     public class CQuadHeader : CMetaObject
     {
-        public static int DataType = 999014;
+        public const int DataType = 999014;
 
         CObjectLink _Cobject1;
         CObjectLink _Cobject2;
@@ -120,7 +120,7 @@ namespace de.welvavia.config_net.data
 			_lst.Add(Cobject2);
 		}
 
-        public override bool CanDrop(CMetaObject _obj, CMetaObject.DropDestination _dest, int _fieldID)
+        public override bool CanDrop(CMetaObject _obj, DropDestination _dest, int _fieldID)
         {
             if (_dest == DropDestination.Grid && _fieldID == 11 && Cobject1.CanDrop(_obj))
             {

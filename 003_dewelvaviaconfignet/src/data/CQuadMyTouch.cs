@@ -5,17 +5,9 @@ using VisualHint.SmartPropertyGrid;
 using System.Drawing;
 using System.IO;
 
-using de.welvavia.config_net.communication;
-using de.welvavia.config_net.communication.commands;
 using de.welvavia.config_net.data;
 using de.welvavia.config_net.ui.grid;
-using de.welvavia.config_net.ui.project;
 using de.welvavia.config_lib;
-using de.welvavia.config_lib.CTranslate;
-using de.welvavia.config_lib.data;
-using de.welvavia.config_lib.CompactFramework;
-using de.welvavia.config_net.communication.commands.csv;
-using de.welvavia.config_net.ui.libs;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace de.welvavia.config_net.data
@@ -26,7 +18,7 @@ namespace de.welvavia.config_net.data
     /// </summary>
     public class CQuadMyTouch : CMetaObject
     {
-        public static int DataType = 999012;
+        public const int DataType = 999012;
 
         /// <summary>
         /// Index 0 is the one-button mode (Type 0) and index 1 the four-button mode (Type 1);
@@ -365,7 +357,7 @@ namespace de.welvavia.config_net.data
     /// </summary>
     public class CQuadMyTouchItem : CQuadMenu
     {
-        public static int DataType = 999013;
+        public const int DataType = 999013;
 
         private bool _Close = true;
         /// <summary>

@@ -206,7 +206,7 @@ namespace de.welvavia.config_net.data
         }
 
         [DataObject(isPublic = false)]
-        public static int DataType = 999011;
+        public const int DataType = 999011;
 
         private bool _GIPC = true;
 

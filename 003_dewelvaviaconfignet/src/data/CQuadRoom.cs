@@ -16,7 +16,7 @@ namespace de.welvavia.config_net.data
 {
     public class CQuadRoom : CQuadUseGIPC
     {
-        public static int DataType = 999006;
+        public const int DataType = 999006;
 
         private bool _IsRoom;
         private string _CloneText = "";

@@ -17,7 +17,7 @@ namespace de.welvavia.config_net.data
     {
         private CObjectLink _Device;
         private string _CloneText;
-        public static int DataType = 999007;
+        public const int DataType = 999007;
         private CQuadUserGroupSelector _Groups = new CQuadUserGroupSelector();
 
         #region extended grid

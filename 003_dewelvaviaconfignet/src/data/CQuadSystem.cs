@@ -1,17 +1,9 @@
 using System.Windows.Forms;
 using VisualHint.SmartPropertyGrid;
 
-using de.welvavia.config_net.communication;
-using de.welvavia.config_net.communication.commands;
 using de.welvavia.config_net.data;
 using de.welvavia.config_net.ui.grid;
-using de.welvavia.config_net.ui.project;
 using de.welvavia.config_lib;
-using de.welvavia.config_lib.CTranslate;
-using de.welvavia.config_lib.data;
-using de.welvavia.config_lib.CompactFramework;
-using de.welvavia.config_net.communication.commands.csv;
-using de.welvavia.config_net.ui.libs;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace de.welvavia.config_net.data

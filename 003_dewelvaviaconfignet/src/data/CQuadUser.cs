@@ -10,7 +10,7 @@ namespace de.welvavia.config_net.data
 {
     public class CQuadUser : CMetaObject
     {
-        public static int DataType = 999003;
+        public const int DataType = 999003;
 
         #region properties
         private string _Username = String.Empty;

@@ -12,7 +12,7 @@ namespace de.welvavia.config_net.data
     /// </summary>
     public class CHsScene : CMetaObject
     {
-        public static int DataType = 19101;
+        public const int DataType = 19101;
 
         #region Construction
 

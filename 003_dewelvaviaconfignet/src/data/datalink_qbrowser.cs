@@ -14,7 +14,7 @@ namespace de.welvavia.config_net.data
     /// </summary>
     public class CQuadBrowser : CMetaObject
     {
-        public static int DataType = 999017;
+        public const int DataType = 999017;
 
         #region MY
         /// <summary>
@@ -303,7 +303,7 @@ namespace de.welvavia.config_net.data
     /// </summary>
     public class CQuadBrowserSetting : CMetaObject
     {
-        public static int DataType = 999018;
+        public const int DataType = 999018;
         #region MY
 		private int _Timeout = 30;
 		#endregion

@@ -14,7 +14,7 @@ namespace de.welvavia.config_net.data
     /// </summary>
     public class CQuadUserGroup : CMetaObject
     {
-        public static int DataType = 999002;
+        public const int DataType = 999002;
 
         public List<CQuadUser> Users = new List<CQuadUser>();
 

@@ -585,9 +585,9 @@ namespace de.welvavia.config_net.ui.grid
 		{
 			// "Any object" links may point to either EIB or internal objects. Every other link
 			// type maps one-to-one to its numeric item type.
-			if (_link.ItemType == LinkTypes.AnyOBject)
+			if (_link.ItemType == EExportedItemType.AnyOBject)
 				return new int[]{CHsCobjectEIB.DataType, CHsCobjectInternal.DataType};
-			if (_link.ItemType == LinkTypes.Archive)
+			if (_link.ItemType == EExportedItemType.Archive)
 				return new int[]{CHsArchive.DataType};
 			return new int[]{(int)_link.ItemType};
 		}
@@ -782,13 +782,13 @@ namespace de.welvavia.config_net.ui.grid
 				if (pvValue is CPluginLink)
 				{
 					CPluginLink link = (CPluginLink)pvValue;
-					if (link.ItemType != LinkTypes.None)
+					if (link.ItemType != EExportedItemType.None)
 					{
 						FSelectObject _tree = new FSelectObject();
 						try
 						{
 							// Archive links may only pick child entries of an archive.
-							if (link.ItemType == LinkTypes.Archive)
+							if (link.ItemType == EExportedItemType.Archive)
 							{
 								_tree.SetFilter("isChild");
 							}
