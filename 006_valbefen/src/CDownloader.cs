@@ -77,6 +77,17 @@ namespace valbefen
             }
         }
         /**************************************
+         * without alternate file: always fetched from the server
+         * ************************************/
+        public void addDownload(string _url, dlgOnDownloadComplete _onDownloadComplete)
+        {
+            addDownload(_url, _onDownloadComplete, null, null);
+        }
+        public void addDownload(string _url, dlgOnDownloadComplete _onDownloadComplete, object _info)
+        {
+            addDownload(_url, _onDownloadComplete, _info, null);
+        }
+        /**************************************
          * 
          * ************************************/
         public void run(string _sessKey, dlgOnAllComplete _onAllComplete)

@@ -804,6 +804,26 @@ namespace valbefen
 			lastBtnPress = DateTime.Now;
 		}
 
+		/// <summary>
+		/// Exit codes that CHomeServer hands to callShutdown, beside 0 close, 1 download failure,
+		/// 2 stored login rejected and 4 start failure.
+		/// </summary>
+		public static class EShutdown
+		{
+			public const int eNoConnection = 3;
+			public const int eConnectionLost = 5;
+			public const int eProjectChangedOnHS = 6;
+		}
+
+		/// <summary>
+		/// Cases that CHomeServer hands to retryLogin; CAlphaPopupLogin.retryLogin reads 1 as a bad user.
+		/// </summary>
+		public static class ELoginWrong
+		{
+			public const int eUser = 1;
+			public const int ePassword = 2;
+		}
+
 		public delegate void dlgDoShutdown(int _code);
 		/// <summary>
 		/// This can be called from any thread; the shutdown is marshalled to the UI dispatcher.

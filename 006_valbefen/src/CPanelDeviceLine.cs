@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
-using prileto_framework;
+using hs_client_framework;
 
 namespace valbefen
 {

@@ -4,7 +4,7 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows;
-using prileto_framework;
+using hs_client_framework;
 
 namespace valbefen
 {

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml;
-using prileto_framework;
+using hs_client_framework;
 using System.Collections.Generic;
 
 namespace valbefen
