@@ -54,8 +54,8 @@ namespace Quadconverter
         };
 
         /// <summary>
-        /// The values are implicit (action = 1 … browser = 19) and are written as "itemtype";
-        /// inserting a member shifts every later number.
+        /// The name is written as "itemtype" (e.g. "user"), which the configuration tool reads to
+        /// select the item.
         /// </summary>
         public enum Itemtype
         {
@@ -85,7 +85,7 @@ namespace Quadconverter
         {
             // Six fields: severity, key, message, item type, id, option. CProject.writeStatus
             // reads them by index. CR, LF and '|' become spaces so the message stays on one line.
-            experteList.Add(new string[6] { ((int)_errortype).ToString(), _key, _msg.Replace('\r', ' ').Replace('\n', ' ').Replace('|', ' '), ((int)_type).ToString(), _id, _opt });
+            experteList.Add(new string[6] { ((int)_errortype).ToString(), _key, _msg.Replace('\r', ' ').Replace('\n', ' ').Replace('|', ' '), _type.ToString(), _id, _opt });
             String typStr = "";
             // globalStatus only rises. A warning lifts 0 to 1 but never lowers a 2, and a fatal
             // error always sets 2.
