@@ -94,10 +94,10 @@ namespace de.welvavia.config_net.ui.dialog
 
         #endregion
 
-        private System.Windows.Forms.TextBox textBox1;
-        private System.Windows.Forms.Button btnSelect;
-        private System.Windows.Forms.Button btnCancel;
-        private System.Windows.Forms.ListView lvItems;
+        protected System.Windows.Forms.TextBox textBox1;
+        protected System.Windows.Forms.Button btnSelect;
+        protected System.Windows.Forms.Button btnCancel;
+        protected System.Windows.Forms.ListView lvItems;
         private System.Windows.Forms.ColumnHeader colText;
     }
 }

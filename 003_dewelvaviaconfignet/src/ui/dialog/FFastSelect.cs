@@ -13,6 +13,7 @@ namespace de.welvavia.config_net.ui.dialog
             get { return _selected; }
         }
         private List<CMetaObject> _data = new List<CMetaObject>();
+        protected string _filter = "";
 
         public FFastSelect() 
             : base()
@@ -30,6 +31,14 @@ namespace de.welvavia.config_net.ui.dialog
             lvItems.Items.Clear();
         }
 
+        /// <summary>
+        /// Only objects that pass the filter (SelectionFilter, e.g. "isNum") are offered.
+        /// </summary>
+        public void SetFilter(string _text)
+        {
+            _filter = (_text == null) ? "" : _text;
+        }
+
         public void Init(string _text, int[] iTypes)
         {
             _data.Clear();
@@ -37,7 +46,8 @@ namespace de.welvavia.config_net.ui.dialog
             for (int i = 0; i < iTypes.Length; ++i )
             {
                 lstTmp = CHsProject.Project.GetData(iTypes[i]);
-                _data.AddRange(lstTmp);
+                if (lstTmp != null)
+                    _data.AddRange(lstTmp);
             }
             if (_text != null && _text.Length > 0)
             {
@@ -58,7 +68,7 @@ namespace de.welvavia.config_net.ui.dialog
                     ListViewItem lvi;
                     for (int i = 0; i < _data.Count; ++i)
                     {
-                        if (_data[i].Search(textBox1.Text))
+                        if (_data[i].Search(textBox1.Text) && _data[i].SelectionFilter(_filter))
                         {
                             lvi = lvItems.Items.Add(_data[i].ToString());
                             lvi.Tag = _data[i];
@@ -81,7 +91,7 @@ namespace de.welvavia.config_net.ui.dialog
             Find();
         }
 
-        private void btnSelect_Click(object sender, EventArgs e)
+        protected virtual void btnSelect_Click(object sender, EventArgs e)
         {
             if (lvItems.SelectedItems.Count == 1 
                 && lvItems.SelectedItems[0].Tag != null
