@@ -75,7 +75,7 @@ namespace de.welvavia.config_net
 			// 
 			// ilCO
 			// 
-			this.ilCO.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("ilCO.ImageStream")));
+			this.ilCO.Images.AddStrip(new System.Drawing.Bitmap(80, 16)); // blank placeholders for the five images of the missing resources
 			this.ilCO.TransparentColor = System.Drawing.Color.Transparent;
 			this.ilCO.Images.SetKeyName(0, "kreis4.ico");
 			this.ilCO.Images.SetKeyName(1, "kreis1.ico");
