@@ -180,6 +180,8 @@ namespace de.welvavia.config_net
       _Tree.Text = _Tree.TabText = CTranslate.Lng.Translate("#mainform.tree");
       _Preview.Text = _Preview.TabText = CTranslate.Lng.Translate("#mainform.preview");
       _Msg.Text = _Msg.TabText = CTranslate.Lng.Translate("#mainform.msg");
+      _Grid.Clear();
+      _Sub.Clear();
       foreach (DockContent dc in _Panels)
       {
         dc.HideOnClose = true;
@@ -215,8 +217,6 @@ namespace de.welvavia.config_net
         _Sub.Show(_Grid.Pane, DockAlignment.Bottom, 0.5);
         _Msg.Show(dockPanel, DockState.DockBottom);
       }
-      _Grid.Clear();
-      _Sub.Clear();
       _Sub.SetSplitter(CConfig.SubSplitter);
       _Preview.Clear();
     }
