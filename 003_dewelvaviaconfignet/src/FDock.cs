@@ -166,7 +166,8 @@ namespace de.welvavia.config_net
     }
 
     /// <summary>
-    /// Builds the panels, each with this window as parent, in the saved layout or the default one.
+    /// Builds the panels, each with this window as parent, in the saved layout (default.layout, else
+    /// the standard profile0.layout) or the default one.
     /// </summary>
     public void InitDockPanel()
     {
@@ -197,6 +198,7 @@ namespace de.welvavia.config_net
 
       bool loaded = false;
       string layout = Path.Combine(CConfig.SettingsPath, "default.layout");
+      if (!File.Exists(layout)) layout = Path.Combine(CConfig.SettingsPath, "profile0.layout");
       if (File.Exists(layout))
       {
         try
