@@ -1,0 +1,304 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using WeifenLuo.WinFormsUI.Docking;
+using Xunit;
+using de.welvavia.config_lib;
+using de.welvavia.config_net;
+using de.welvavia.config_net.data;
+using de.welvavia.config_net.ui.grid;
+using Tests.Converter;
+
+namespace Tests.Editor
+{
+    /// <summary>
+    /// The editor's main window on a copy of the editor's sample (stubs/sample/editor), started
+    /// with the calls Program.Main makes.
+    /// </summary>
+    [Collection("ConfigLib")]
+    public class EditorTests
+    {
+        string myDir;
+
+        FDock Open(string _transferLog = null)
+        {
+            myDir = Path.Combine(Path.GetTempPath(), "ed_" + Guid.NewGuid().ToString("N"));
+            foreach (string f in Directory.GetFiles(Path.Combine(ConverterTests.Repo, "stubs", "sample", "editor"), "*", SearchOption.AllDirectories))
+            {
+                string to = myDir + f.Substring(Path.Combine(ConverterTests.Repo, "stubs", "sample", "editor").Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to);
+            }
+            if (_transferLog != null)
+            {
+                Directory.CreateDirectory(Path.Combine(myDir, "home", "quadconfig", "transfer"));
+                File.WriteAllText(Path.Combine(myDir, "home", "quadconfig", "transfer", "transfer.log"), _transferLog);
+            }
+            string exe = AppDomain.CurrentDomain.BaseDirectory;
+            string quad = Path.Combine(ConverterTests.Repo, "stubs", "quad");
+            CConfig.SettingsPath = myDir;
+            CLog.Error.Init(Path.Combine(myDir, "error.log"));
+            CConfig.readConfigData(Path.Combine(myDir, "config.xml"));
+            CConfig.AskBeforeDelete = false;
+            CConfig.PluginPath = Path.Combine(quad, "plugins\\");
+            CConfig.TemplatePath = Path.Combine(quad, "templates\\");
+            CConfig.ClientPath = Path.Combine(quad, "client\\");
+            CConfig.ImagesPath = Path.Combine(quad, "client\\preview\\de\\");
+            CTranslate.Lng.LanguageCode = "de";
+            CTranslate.Lng.Open(Path.Combine(exe, "language.xml"));
+            CTranslate.Help.LanguageCode = "de";
+            CTranslate.Help.Open(Path.Combine(exe, "shorthelp.xml"));
+            FDock form = new FDock();
+            CPlugInManager.PlugIns.Init(CConfig.PluginPath, EPlugInType.ePlugIn);
+            CPlugInManager.Templates.Init(CConfig.TemplatePath, EPlugInType.eTemplate);
+            CPlugInManager.MenuImages.Init(CConfig.ClientPath, EPlugInType.eIcon);
+            CXamlManager.Manager.Init(CConfig.ImagesPath);
+            form.LoadProject(Path.Combine(myDir, "home.hs3"));
+            form.InitDockPanel();
+            form.ShowMsgCache();
+            CTransfer.State.WatchProject(CHsProject.Project.ProjectPath);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        /// <summary>Lets the window handle its messages (a preview loads asynchronously).</summary>
+        static void Pump()
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        static T Find<T>(Control _c, bool _visible = false) where T : Control
+        {
+            if (_c is T && (!_visible || _c.Visible)) return (T)_c;
+            foreach (Control c in _c.Controls)
+            {
+                T t = Find<T>(c, _visible);
+                if (t != null) return t;
+            }
+            return null;
+        }
+
+        static T Panel<T>(FDock _form)
+        {
+            return Find<DockPanel>(_form).Contents.OfType<T>().First();
+        }
+
+        /// <summary>Opens the view of the type as FDockTree does and returns its tree.</summary>
+        static TreeView View(FDock _form, int _type)
+        {
+            Panel<FDockTree>(_form).OnShowWindow(_type);
+            Pump();
+            return Find<DockPanel>(_form).Contents.OfType<DockContent>()
+                .Select(d => Find<TreeView>(d)).First(t => t != null && t.Tag is int && (int)t.Tag == _type);
+        }
+
+        static TreeNode Node(TreeNodeCollection _nodes, string _text)
+        {
+            foreach (TreeNode n in _nodes)
+            {
+                if (n.Text == _text) return n;
+                TreeNode r = Node(n.Nodes, _text);
+                if (r != null) return r;
+            }
+            return null;
+        }
+
+        /// <summary>Opens the node's context menu and clicks the item.</summary>
+        static void Menu(TreeNode _node, string _item)
+        {
+            _node.TreeView.SelectedNode = _node;
+            Pump();
+            ContextMenuStrip cms = _node.ContextMenuStrip;
+            cms.Show(_node.TreeView, _node.Bounds.Location);
+            Assert.True(cms.Items[_item].Visible && cms.Items[_item].Enabled, _item);
+            cms.Items[_item].PerformClick();
+            cms.Close();
+            Pump();
+        }
+
+        string Save(FDock _form)
+        {
+            ((ToolStripMenuItem)_form.MainMenuStrip.Items["miProject"]).DropDownItems["miSave"].PerformClick();
+            string x = File.ReadAllText(Path.Combine(myDir, "home", "quadconfig", "project.xml"));
+            return x;
+        }
+
+        [Fact]
+        public void SampleOpensWithObjectsInViewsAndPanels()
+        {
+            FDock form = Open();
+            try
+            {
+                Assert.Equal(string.Format(CQCSystem.APP_TITLE, "home.hs3"), form.Text);
+                TreeView rooms = View(form, CQuadRoom.DataType);
+                Assert.Equal("Light", Node(Node(Node(rooms.Nodes, "Ground floor").Nodes, "Living room").Nodes, "Light").Text);
+                Assert.NotNull(Node(View(form, CQuadDevice.DataType).Nodes, "Ceiling light"));
+                TreeNode folder = Node(View(form, CHsCobjectEIB.DataType).Nodes, "Licht");
+                Assert.IsType<CFolder>(folder.Tag);
+                Assert.Equal("Wohnzimmer", folder.Nodes[0].Text);
+                foreach (DockContent panel in new DockContent[] { Panel<FDockTree>(form), Panel<FDockGrid>(form), Panel<FDockSub>(form), Panel<FDockMsg>(form), Panel<FDockPreview>(form) })
+                    Assert.True(panel.Visible, panel.Name);
+                // logged while the project loaded, before the message panel existed
+                Assert.Contains(Find<ListView>(Panel<FDockMsg>(form)).Items.Cast<ListViewItem>(), i => i.Text.Contains("plugin_config.dll"));
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void NewRoomFromTreeMenuAppearsAndIsSaved()
+        {
+            FDock form = Open();
+            try
+            {
+                TreeNode floor = Node(View(form, CQuadRoom.DataType).Nodes, "Ground floor");
+                Menu(floor, "miNew2");
+                TreeNode room = floor.Nodes[floor.Nodes.Count - 1];
+                Assert.Same(room, room.TreeView.SelectedNode);
+                Assert.True((room.Tag as CQuadRoom).IsRoom);
+                Assert.Contains("<room id=\"71\" floorid=\"63\"", Save(form));
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void DeleteDuplicateAndCopyPasteChangeTheProject()
+        {
+            FDock form = Open();
+            try
+            {
+                TreeView users = View(form, CQuadUser.DataType);
+                Menu(Node(users.Nodes, "Admin"), "miDuplicate");
+                Menu(users.Nodes[0].Nodes[1], "miCopy");
+                Menu(users.Nodes[0], "miPaste");
+                Assert.Equal(3, CHsProject.Project.GetData(CQuadUser.DataType).Count);
+                Assert.Equal(3, users.Nodes[0].Nodes.Count);
+                Menu(users.Nodes[0].Nodes[0], "miDelete");
+                Assert.Equal(2, users.Nodes[0].Nodes.Count);
+                string xml = Save(form);
+                Assert.DoesNotContain("<user id=\"61\"", xml);
+                Assert.Contains("<user id=\"71\" caption=\"Admin\"", xml);
+                Assert.Contains("<user id=\"72\" caption=\"Admin\"", xml);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void GridEditReachesObjectAndProjectFile()
+        {
+            FDock form = Open();
+            try
+            {
+                TreeNode room = Node(View(form, CQuadRoom.DataType).Nodes, "Living room");
+                room.TreeView.SelectedNode = room;
+                Pump();
+                CMyGrid grid = Find<CMyGrid>(Panel<FDockGrid>(form));
+                grid.SelectAndFocusProperty(grid.FindProperty(10), true);
+                Find<TextBox>(grid, true).Text = "Kitchen";
+                grid.SelectAndFocusProperty(grid.FindProperty(13), true);
+                Assert.Equal("Kitchen", (room.Tag as CQuadRoom).Caption);
+                Assert.Equal("Kitchen", room.Text);
+                Assert.Contains("caption=\"Kitchen\"", Save(form));
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void GroupSelectorSetsUserGroupMask()
+        {
+            FDock form = Open();
+            try
+            {
+                TreeNode room = Node(View(form, CQuadRoom.DataType).Nodes, "Living room");
+                room.TreeView.SelectedNode = room;
+                Pump();
+                CMyGrid grid = Find<CMyGrid>(Panel<FDockGrid>(form));
+                grid.SelectAndFocusProperty(grid.FindProperty(12), true);
+                Timer t = new Timer { Interval = 100 };
+                t.Tick += delegate
+                {
+                    FGroupSelector dlg = Application.OpenForms.OfType<FGroupSelector>().FirstOrDefault();
+                    if (dlg == null) return;
+                    t.Stop();
+                    ((Button)dlg.Controls.Find("btnNothing", true)[0]).PerformClick();
+                    Find<CheckedListBox>(dlg).SetItemChecked(1, true);
+                    ((Button)dlg.Controls.Find("btnOk", true)[0]).PerformClick();
+                };
+                t.Start();
+                Find<Button>(grid, true).PerformClick();
+                Assert.Equal(2L, (room.Tag as CQuadRoom).Groups.GetMask());
+                Assert.Contains("caption=\"Living room\" usergrps=\"2\"", Save(form));
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void MessagePanelShowsTransferMessagesFiltersAndSelects()
+        {
+            FDock form = Open("<transfer><state>2</state><msgs>" +
+                "<msg type=\"2\" key=\"kfusergoor\" itemtype=\"user\" id=\"61\" />" +
+                "<msg type=\"1\" key=\"kwarn\" itemtype=\"none\" id=\"0\" /></msgs></transfer>");
+            try
+            {
+                FDockMsg msg = Panel<FDockMsg>(form);
+                ListView list = Find<ListView>(msg);
+                Func<string, int> count = k => list.Items.Cast<ListViewItem>().Count(i => i.ImageKey == k);
+                Assert.Equal(1, count("error.ico"));
+                Assert.Equal(1, count("warning.ico"));
+                ToolStripButton errors = (ToolStripButton)Find<ToolStrip>(msg).Items["tsbError"];
+                errors.PerformClick();
+                Assert.Equal(0, count("error.ico"));
+                Assert.Equal(1, count("warning.ico"));
+                errors.PerformClick();
+                ListViewItem error = list.Items.Cast<ListViewItem>().First(i => i.ImageKey == "error.ico");
+                error.Selected = true;
+                list.ContextMenuStrip.Items["miGoto"].PerformClick();
+                TreeView users = View(form, CQuadUser.DataType);
+                Assert.Equal("Admin", users.SelectedNode.Text);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void SavedProjectIsReadByTheConverter()
+        {
+            FDock form = Open();
+            string xml;
+            try
+            {
+                Menu(Node(View(form, CQuadMenu.DataType).Nodes, "Rooms"), "miDuplicate");
+                xml = Save(form);
+            }
+            finally
+            {
+                form.Close();
+            }
+            string home = ConverterTests.Convert("check", s => xml);
+            string log = File.ReadAllText(Path.Combine(home, "quadconfig", "transfer", "transfer.log"));
+            Assert.DoesNotContain("<state>2</state>", log);
+        }
+    }
+}
