@@ -273,6 +273,7 @@ namespace de.welvavia.config_net
             bool qcHeader = false;
             bool qcBrowser = false;
             bool qcDesigns = false;
+            bool qGIPC = false;
 
             // Adds the plugin and device template items before the XML items, so they exist by the
             // time links are resolved.
@@ -389,6 +390,11 @@ namespace de.welvavia.config_net
                                     qcDesigns = true;
                                     break;
 
+                                case "qgipc":
+                                    item = CreateItem(CQuadGIPC.DataType, CQuadSystem.DataType, false);
+                                    qGIPC = true;
+                                    break;
+
 
                             }
 
@@ -486,6 +492,16 @@ namespace de.welvavia.config_net
                     if (item != null)
                     {
                         item.SetFullPath("", CTranslate.Lng.Translate("#settings.qcdesigns"));
+                        this.AddNewItem(item);
+                    }
+                }
+
+                if (!qGIPC)
+                {
+                    CMetaObject item = CreateItem(CQuadGIPC.DataType, CQuadSystem.DataType, true);
+                    if (item != null)
+                    {
+                        item.SetFullPath("", CTranslate.Lng.Translate("#settings.gipc"));
                         this.AddNewItem(item);
                     }
                 }

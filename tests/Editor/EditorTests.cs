@@ -164,7 +164,7 @@ namespace Tests.Editor
                 TreeNode room = floor.Nodes[floor.Nodes.Count - 1];
                 Assert.Same(room, room.TreeView.SelectedNode);
                 Assert.True((room.Tag as CQuadRoom).IsRoom);
-                Assert.Contains("<room id=\"71\" floorid=\"63\"", Save(form));
+                Assert.Contains("<room id=\"72\" floorid=\"63\"", Save(form));
             }
             finally
             {
@@ -188,8 +188,8 @@ namespace Tests.Editor
                 Assert.Equal(2, users.Nodes[0].Nodes.Count);
                 string xml = Save(form);
                 Assert.DoesNotContain("<user id=\"61\"", xml);
-                Assert.Contains("<user id=\"71\" caption=\"Admin\"", xml);
                 Assert.Contains("<user id=\"72\" caption=\"Admin\"", xml);
+                Assert.Contains("<user id=\"73\" caption=\"Admin\"", xml);
             }
             finally
             {
@@ -252,12 +252,17 @@ namespace Tests.Editor
             }
         }
 
+        /// <summary>
+        /// The converter's transfer.log of the sample with a broken rule (a user group outside
+        /// 1..60) and no menu: its fatal and warning messages, translated, filtered and selected.
+        /// </summary>
         [Fact]
-        public void MessagePanelShowsTransferMessagesFiltersAndSelects()
+        public void MessagePanelShowsConverterMessagesFiltersAndSelects()
         {
-            FDock form = Open("<transfer><state>2</state><msgs>" +
-                "<msg type=\"2\" key=\"kfusergoor\" itemtype=\"user\" id=\"61\" />" +
-                "<msg type=\"1\" key=\"kwarn\" itemtype=\"none\" id=\"0\" /></msgs></transfer>");
+            string project = File.ReadAllText(Path.Combine(ConverterTests.Repo, "stubs", "sample", "editor", "home", "quadconfig", "project.xml"));
+            string home = ConverterTests.Convert("check", s => System.Text.RegularExpressions.Regex.Replace(
+                project.Replace("usergrp=\"1\"", "usergrp=\"61\""), "<menu .*/>", ""));
+            FDock form = Open(File.ReadAllText(Path.Combine(home, "quadconfig", "transfer", "transfer.log")));
             try
             {
                 FDockMsg msg = Panel<FDockMsg>(form);
@@ -271,6 +276,8 @@ namespace Tests.Editor
                 Assert.Equal(1, count("warning.ico"));
                 errors.PerformClick();
                 ListViewItem error = list.Items.Cast<ListViewItem>().First(i => i.ImageKey == "error.ico");
+                Assert.Equal(string.Format(CTranslate.Lng.Translate("#transfer.kfusergoor"), CHsProject.Project.GetItemByID(61, false)), error.ToolTipText);
+                Assert.StartsWith("Benutzergruppe", error.ToolTipText);
                 error.Selected = true;
                 list.ContextMenuStrip.Items["miGoto"].PerformClick();
                 TreeView users = View(form, CQuadUser.DataType);
@@ -296,9 +303,10 @@ namespace Tests.Editor
             {
                 form.Close();
             }
-            string home = ConverterTests.Convert("check", s => xml);
-            string log = File.ReadAllText(Path.Combine(home, "quadconfig", "transfer", "transfer.log"));
-            Assert.DoesNotContain("<state>2</state>", log);
+            Assert.Contains("<qgipc ", xml);
+            string home = ConverterTests.Convert("submit", s => xml);
+            Assert.Contains("<state>0</state>", File.ReadAllText(Path.Combine(home, "quadconfig", "transfer", "transfer.log")));
+            Assert.Equal(2, File.ReadAllText(Path.Combine(home, "hsupload", "quad", "client", "client_project.xml")).Split(new[] { "<mnu_item " }, StringSplitOptions.None).Length - 1);
         }
     }
 }

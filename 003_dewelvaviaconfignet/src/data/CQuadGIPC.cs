@@ -8,7 +8,7 @@ using de.welvavia.config_lib;
 namespace de.welvavia.config_net.data
 {
     /// <summary>
-    /// Settings object holding one on/off switch, stored as a "gipc" element.
+    /// Settings object holding one on/off switch, stored as a "qgipc" element.
     /// </summary>
     public class CQuadGIPC : CMetaObject
     {
@@ -62,7 +62,7 @@ namespace de.welvavia.config_net.data
 
 		public override void SaveToXml(XmlWriter _xml)
         {
-            _xml.WriteStartElement("gipc");
+            _xml.WriteStartElement("qgipc");
             _xml.WriteAttributeString("id", _ID.ToString());
             // bool.ToString writes "True" or "False", and parseBool must accept that form when the
             // file is read again.
