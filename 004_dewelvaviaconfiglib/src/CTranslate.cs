@@ -107,8 +107,9 @@ namespace de.welvavia.config_lib {
 			_ctrl.Text = translateName(_ctrl.Name, _prefix, _ctrl.Text);
 			if(_ctrl is ToolStrip) TranslatePopup((_ctrl as ToolStrip).Items, _prefix);
 			if(_ctrl is ListView) {
+				// The designer names no column; its text is the field name (e.g. colMsgText).
 				foreach(ColumnHeader col in (_ctrl as ListView).Columns)
-					col.Text = translateName(col.Name, _prefix, col.Text);
+					col.Text = translateName(string.IsNullOrEmpty(col.Name) ? col.Text : col.Name, _prefix, col.Text);
 			}
 			foreach(Control c in _ctrl.Controls) translateControl(c, _prefix);
 		}
