@@ -252,6 +252,78 @@ namespace Tests.Editor
             }
         }
 
+        /// <summary>Acts on the dialog of type T once the grid has opened it (it is modal).</summary>
+        static void OnDialog<T>(Action<T> _act) where T : Form
+        {
+            Timer t = new Timer { Interval = 100 };
+            t.Tick += delegate
+            {
+                T dlg = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (dlg == null) return;
+                t.Stop();
+                _act(dlg);
+                if (dlg.Visible) dlg.Close();
+            };
+            t.Start();
+        }
+
+        static void Key(CMyGrid _grid, Keys _key)
+        {
+            object[] m = { Message.Create(_grid.Handle, 0x100, (IntPtr)_key, IntPtr.Zero) };
+            typeof(Control).GetMethod("ProcessKeyPreview", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(_grid, m);
+        }
+
+        /// <summary>
+        /// A menu's room link cleared with Delete and chosen again through the object tree and
+        /// through the fast select (a letter typed in the link), and its image through the image
+        /// dialog with the current file preselected.
+        /// </summary>
+        [Fact]
+        public void SelectionDialogsSetLinkAndImageFromGrid()
+        {
+            FDock form = Open();
+            try
+            {
+                TreeNode node = Node(View(form, CQuadMenu.DataType).Nodes, "Rooms");
+                node.TreeView.SelectedNode = node;
+                Pump();
+                CQuadMenu menu = node.Tag as CQuadMenu;
+                CMyGrid grid = Find<CMyGrid>(Panel<FDockGrid>(form));
+                grid.SelectAndFocusProperty(grid.FindProperty(41), true);
+                Key(grid, Keys.Delete);
+                Assert.Equal(0, menu.Room.GetID());
+                OnDialog<FSelectObject>(d =>
+                {
+                    TreeView tv = (TreeView)d.Controls.Find("tvObjects", true)[0];
+                    tv.SelectedNode = Node(tv.Nodes, "Living room");
+                    ((Button)d.Controls.Find("btnSelect", true)[0]).PerformClick();
+                });
+                Find<Button>(grid, true).PerformClick();
+                Assert.Equal(64, menu.Room.GetID());
+
+                Key(grid, Keys.Delete);
+                OnDialog<FSelectObject>(d => ((Button)d.Controls.Find("btnSelect", true)[0]).PerformClick());
+                Key(grid, Keys.L);
+                Assert.Equal(64, menu.Room.GetID());
+
+                grid.SelectAndFocusProperty(grid.FindProperty(13), true);
+                bool preselected = false;
+                OnDialog<FSelectImage>(d =>
+                {
+                    ListView lv = Find<ListView>(d);
+                    preselected = lv.SelectedItems.Count == 1 && lv.SelectedIndices[0] == 0;
+                    ((Button)d.Controls.Find("btnOk", true)[0]).PerformClick();
+                });
+                Find<Button>(grid, true).PerformClick();
+                Assert.True(preselected);
+                Assert.Equal("lamp.xaml", menu.Image.GetFile());
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
         /// <summary>
         /// The converter's transfer.log of the sample with a broken rule (a user group outside
         /// 1..60) and no menu: its fatal and warning messages, translated, filtered and selected.
