@@ -231,17 +231,12 @@ namespace Tests.Editor
                 Pump();
                 CMyGrid grid = Find<CMyGrid>(Panel<FDockGrid>(form));
                 grid.SelectAndFocusProperty(grid.FindProperty(12), true);
-                Timer t = new Timer { Interval = 100 };
-                t.Tick += delegate
+                OnDialog<FGroupSelector>(dlg =>
                 {
-                    FGroupSelector dlg = Application.OpenForms.OfType<FGroupSelector>().FirstOrDefault();
-                    if (dlg == null) return;
-                    t.Stop();
                     ((Button)dlg.Controls.Find("btnNothing", true)[0]).PerformClick();
                     Find<CheckedListBox>(dlg).SetItemChecked(1, true);
                     ((Button)dlg.Controls.Find("btnOk", true)[0]).PerformClick();
-                };
-                t.Start();
+                });
                 Find<Button>(grid, true).PerformClick();
                 Assert.Equal(2L, (room.Tag as CQuadRoom).Groups.GetMask());
                 Assert.Contains("caption=\"Living room\" usergrps=\"2\"", Save(form));
