@@ -57,7 +57,6 @@ namespace de.welvavia.config_net
         public TreeNode Node
         {
             get { return _Node; }
-            set { _Node = value; }
         }
 
         /// <summary>

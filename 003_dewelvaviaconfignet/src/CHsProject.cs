@@ -264,7 +264,7 @@ namespace de.welvavia.config_net
         #region Laden / Speichern
         /// <summary>
         /// Streams the project XML. Items found in it are added in document order, and any of the
-        /// four system items that is missing is created afterwards with a new ID. A failure
+        /// five system items that is missing is created afterwards with a new ID. A failure
         /// anywhere is logged and keeps the items read up to that point.
         /// </summary>
         private void LoadFromProject(String _xmlFile)

@@ -26,14 +26,6 @@ namespace de.welvavia.config_net
         }
 
         /// <summary>
-        /// The languages in the order of the file.
-        /// </summary>
-        public List<CLanguage> Items
-        {
-            get { return _Items; }
-        }
-
-        /// <summary>
         /// Reads the file anew; read errors are logged and keep what was read.
         /// </summary>
         public void Init(string _file)

@@ -12,16 +12,6 @@ namespace de.welvavia.config_net
             _Structure = _struc;
         }
 
-        public CStructureItem Structure
-        {
-            get { return _Structure; }
-        }
-
-        public int ItemType
-        {
-            get { return (_Structure != null) ? _Structure.ItemType : 0; }
-        }
-
         /// <summary>
         /// True when objects of the given type may be dropped or pasted on the root
         /// (AllowDragDropOnRoot of the structure).

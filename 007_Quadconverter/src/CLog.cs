@@ -54,8 +54,8 @@ namespace Quadconverter
         };
 
         /// <summary>
-        /// The name is written as "itemtype" (e.g. "user"), which the configuration tool reads to
-        /// select the item.
+        /// The name is written as "itemtype" (e.g. "user"); the configuration tool maps only some
+        /// of these names ("user", "usergrp") to its item types.
         /// </summary>
         public enum Itemtype
         {

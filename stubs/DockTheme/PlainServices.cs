@@ -16,41 +16,28 @@ namespace DockTheme
 		{
 			_palette.MainWindowActive.Background = SystemColors.AppWorkspace;
 			_palette.ToolWindowBorder = SystemColors.ControlDark;
-			_palette.ToolWindowSeparator = SystemColors.ControlDark;
-			Set(_palette.TabSelectedActive, SystemColors.Window, SystemColors.ControlText);
-			Set(_palette.TabSelectedInactive, SystemColors.ControlLightLight, SystemColors.ControlText);
+			_palette.TabSelectedActive.Background = SystemColors.Window;
+			_palette.TabSelectedActive.Text = SystemColors.ControlText;
+			_palette.TabSelectedInactive.Background = SystemColors.ControlLightLight;
 			_palette.TabUnselected.Background = SystemColors.Control;
 			_palette.TabUnselected.Text = SystemColors.ControlText;
 			_palette.ToolWindowCaptionActive.Background = SystemColors.ActiveCaption;
 			_palette.ToolWindowCaptionActive.Text = SystemColors.ActiveCaptionText;
-			_palette.ToolWindowCaptionActive.Button = SystemColors.ActiveCaptionText;
 			_palette.ToolWindowCaptionInactive.Background = SystemColors.InactiveCaption;
 			_palette.ToolWindowCaptionInactive.Text = SystemColors.InactiveCaptionText;
-			_palette.ToolWindowCaptionInactive.Button = SystemColors.InactiveCaptionText;
 			_palette.ToolWindowTabSelectedActive.Background = SystemColors.Window;
 			_palette.ToolWindowTabSelectedActive.Text = SystemColors.ControlText;
 			_palette.ToolWindowTabSelectedInactive.Background = SystemColors.ControlLightLight;
-			_palette.ToolWindowTabSelectedInactive.Text = SystemColors.ControlText;
 			_palette.ToolWindowTabUnselected.Background = SystemColors.Control;
 			_palette.ToolWindowTabUnselected.Text = SystemColors.ControlText;
 			_palette.AutoHideStripDefault.Background = SystemColors.Control;
 			_palette.AutoHideStripDefault.Border = SystemColors.ControlDark;
 			_palette.AutoHideStripDefault.Text = SystemColors.ControlText;
 			DockTargetPalette target = _palette.DockTarget;
-			target.Background = SystemColors.Control;
-			target.Border = SystemColors.ControlDark;
 			target.ButtonBackground = SystemColors.Window;
 			target.ButtonBorder = SystemColors.ControlDark;
 			target.GlyphBackground = SystemColors.Highlight;
-			target.GlyphArrow = SystemColors.HighlightText;
 			target.GlyphBorder = SystemColors.ControlDarkDark;
-		}
-
-		private static void Set(TabPalette _tab, Color _back, Color _text)
-		{
-			_tab.Background = _back;
-			_tab.Text = _text;
-			_tab.Button = _text;
 		}
 	}
 
@@ -97,7 +84,7 @@ namespace DockTheme
 	{
 		private const int GlyphSize = 14;
 		private const int TargetSize = 24;
-		private readonly Bitmap myClose, myAutoHide, myDock, myOption, myDiamond;
+		private readonly Bitmap myClose, myAutoHide, myDock, myOption;
 		private readonly Bitmap myLeft, myRight, myTop, myBottom, myFill;
 
 		public PlainImageService(DockPanelColorPalette _palette)
@@ -113,11 +100,6 @@ namespace DockTheme
 			myTop = Arrow(target, new[] { new Point(12, 7), new Point(6, 15), new Point(18, 15) });
 			myBottom = Arrow(target, new[] { new Point(12, 17), new Point(6, 9), new Point(18, 9) });
 			myFill = Arrow(target, new[] { new Point(7, 7), new Point(17, 7), new Point(17, 17), new Point(7, 17) });
-			myDiamond = Glyph(TargetSize * 3, g =>
-			{
-				using (Brush brush = new SolidBrush(target.Background))
-					g.FillRectangle(brush, 0, 0, TargetSize * 3, TargetSize * 3);
-			});
 		}
 
 		private delegate void Painter(Graphics _g);
@@ -146,10 +128,10 @@ namespace DockTheme
 			});
 		}
 
-		public Bitmap Dockindicator_PaneDiamond => myDiamond;
-		public Bitmap Dockindicator_PaneDiamond_Fill => myDiamond;
-		public Bitmap Dockindicator_PaneDiamond_Hotspot => myDiamond;
-		public Bitmap DockIndicator_PaneDiamond_HotspotIndex => myDiamond;
+		public Bitmap Dockindicator_PaneDiamond => null;
+		public Bitmap Dockindicator_PaneDiamond_Fill => null;
+		public Bitmap Dockindicator_PaneDiamond_Hotspot => null;
+		public Bitmap DockIndicator_PaneDiamond_HotspotIndex => null;
 		public Image DockIndicator_PanelBottom => myBottom;
 		public Image DockIndicator_PanelFill => myFill;
 		public Image DockIndicator_PanelLeft => myLeft;

@@ -419,12 +419,12 @@ namespace VisualHint.SmartPropertyGrid
 			}
 		}
 
-		/// <summary>Moves the selection by _step shown rows (only properties if _propertiesOnly).</summary>
-		private bool MoveSelection(int _step, bool _propertiesOnly)
+		/// <summary>Moves the selection to the next shown property in the direction of _step.</summary>
+		private bool MoveSelection(int _step)
 		{
 			for (int i = myRows.IndexOf(mySelected) + _step; i >= 0 && i < myRows.Count; i += _step)
 			{
-				if (!_propertiesOnly || !(myRows[i] is RootCategory))
+				if (!(myRows[i] is RootCategory))
 				{
 					Select(myRows[i], true);
 					return true;
@@ -546,12 +546,6 @@ namespace VisualHint.SmartPropertyGrid
 				CommitText();
 				e.SuppressKeyPress = true;
 			}
-			else
-			if (e.KeyCode == Keys.Escape)
-			{
-				RefreshInPlaceCtrl();
-				e.SuppressKeyPress = true;
-			}
 		}
 
 		private void ListChanged(object sender, EventArgs e)
@@ -612,33 +606,17 @@ namespace VisualHint.SmartPropertyGrid
 			Property p = mySelected;
 			if (p == null)
 				return;
-			if (p is RootCategory && (e.KeyCode == Keys.Left || e.KeyCode == Keys.Right || e.KeyCode == Keys.Enter))
-			{
-				if (p.myExpanded != (e.KeyCode == Keys.Right))
-					ToggleExpand(p);
-			}
-			else
 			if (FeelOf(p) == "checkbox" && e.KeyCode == Keys.Space)
-				ToggleCheckbox(p);
-			else
-				return;
-			e.Handled = true;
-		}
-
-		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
-		{
-			if ((keyData == Keys.Up || keyData == Keys.Down) && !myList.Focused && mySelected != null)
 			{
-				MoveSelection(keyData == Keys.Up ? -1 : 1, false);
-				return true;
+				ToggleCheckbox(p);
+				e.Handled = true;
 			}
-			return base.ProcessCmdKey(ref msg, keyData);
 		}
 
 		protected override bool ProcessDialogKey(Keys keyData)
 		{
 			if ((keyData & Keys.KeyCode) == Keys.Tab && (keyData & (Keys.Control | Keys.Alt)) == 0 &&
-				myNavigationKeyMode == NavigationKeyModes.TabKey && MoveSelection((keyData & Keys.Shift) != 0 ? -1 : 1, true))
+				myNavigationKeyMode == NavigationKeyModes.TabKey && MoveSelection((keyData & Keys.Shift) != 0 ? -1 : 1))
 				return true;
 			return base.ProcessDialogKey(keyData);
 		}

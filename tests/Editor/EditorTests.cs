@@ -137,7 +137,8 @@ namespace Tests.Editor
             {
                 Assert.Equal(string.Format(CQCSystem.APP_TITLE, "home.hs3"), form.Text);
                 TreeView rooms = View(form, CQuadRoom.DataType);
-                Assert.Equal("Light", Node(Node(Node(rooms.Nodes, "Ground floor").Nodes, "Living room").Nodes, "Light").Text);
+                TreeNode light = Node(Node(Node(rooms.Nodes, "Ground floor").Nodes, "Living room").Nodes, "Light");
+                Assert.Equal("Ceiling light", (light.Tag as CQuadRoomDevice).DeviceCaption);
                 Assert.NotNull(Node(View(form, CQuadDevice.DataType).Nodes, "Ceiling light"));
                 TreeNode folder = Node(View(form, CHsCobjectEIB.DataType).Nodes, "Licht");
                 Assert.IsType<CFolder>(folder.Tag);
@@ -270,8 +271,8 @@ namespace Tests.Editor
 
         /// <summary>
         /// A menu's room link cleared with Delete and chosen again through the object tree and
-        /// through the fast select (a letter typed in the link), and its image through the image
-        /// dialog with the current file preselected.
+        /// through the fast select (a letter typed in the link), and another image chosen in the
+        /// image dialog, which preselects the current file.
         /// </summary>
         [Fact]
         public void SelectionDialogsSetLinkAndImageFromGrid()
@@ -307,11 +308,13 @@ namespace Tests.Editor
                 {
                     ListView lv = Find<ListView>(d);
                     preselected = lv.SelectedItems.Count == 1 && lv.SelectedIndices[0] == 0;
+                    lv.Items[0].Selected = false;
+                    lv.Items[1].Selected = true;
                     ((Button)d.Controls.Find("btnOk", true)[0]).PerformClick();
                 });
                 Find<Button>(grid, true).PerformClick();
                 Assert.True(preselected);
-                Assert.Equal("lamp.xaml", menu.Image.GetFile());
+                Assert.Equal("spot.xaml", menu.Image.GetFile());
             }
             finally
             {

@@ -1,7 +1,8 @@
 namespace de.welvavia.config_net.data {
 	public class CHsCobjectWatch: CMetaObject {
 		/// <summary>
-		/// Type of the watch lines of the export, after the internal and bus objects (11001, 11002).
+		/// The editor's own code for the watch lines of the export (the export names none), after the
+		/// internal and bus objects (11001, 11002).
 		/// </summary>
 		public const int DataType = 11003;
 

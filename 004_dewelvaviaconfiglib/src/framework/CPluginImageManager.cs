@@ -13,7 +13,6 @@ namespace de.welvavia.config_framework {
 	public class CPluginImageManager {
 
 		#region MEMBER
-		private string _InternalID = string.Empty;
 		private Dictionary<string, List<CPluginImageItem>> _Categories = new Dictionary<string, List<CPluginImageItem>>();
 		#endregion
 
@@ -21,7 +20,6 @@ namespace de.welvavia.config_framework {
 		/// A missing folder gives a manager without images.
 		/// </summary>
 		public CPluginImageManager(string _internalID, string _path) {
-			_InternalID = _internalID;
 			if(!Directory.Exists(_path)) return;
 			foreach(string dir in Directory.GetDirectories(_path)) {
 				try {
