@@ -730,7 +730,7 @@ namespace valbefen
                     {
                         if(aktTime[0] > 0)
                         {
-                            aktTime[1] = 0;
+                            aktTime[1] = 9;
                             aktTime[0]--;
                         }
                         else
