@@ -7,7 +7,8 @@ using Xunit;
 namespace Tests.Client
 {
     // Only the client's settings reader and timer data load without WPF; the rest of the client is
-    // compile-only.
+    // compile-only. The settings set the framework's static CLog, as the framework's test does.
+    [Collection("ClientLog")]
     public class ClientTests
     {
         static string Write(string text)

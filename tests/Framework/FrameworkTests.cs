@@ -5,6 +5,7 @@ using Xunit;
 namespace Tests.Framework
 {
     // Only the parts of the framework that load without WPF (CLog, CTranslate) run here.
+    [Collection("ClientLog")]
     public class FrameworkTests
     {
         // A translation file that cannot be read is logged with a time line to the error file;
