@@ -21,8 +21,11 @@ namespace Tests.Converter
             }
         }
 
-        /// <summary>Copies the sample, applies the edit to its project.xml, converts it and returns the project folder.</summary>
-        public static string Convert(string _mode, Func<string, string> _edit)
+        /// <summary>
+        /// Copies the sample, applies the edit to its project.xml, adds the files of _plugins (an
+        /// editor's quadconfig/plugins) to quadconfig/plugins, converts it and returns the project folder.
+        /// </summary>
+        public static string Convert(string _mode, Func<string, string> _edit, string _plugins = null)
         {
             string tmp = Path.Combine(Path.GetTempPath(), "conv_" + Guid.NewGuid().ToString("N"));
             string home = Path.Combine(tmp, "home");
@@ -32,6 +35,12 @@ namespace Tests.Converter
             File.Copy(Path.Combine(sample, "transfer", "co.lst"), Path.Combine(home, "quadconfig", "transfer", "co.lst"));
             string project = File.ReadAllText(Path.Combine(sample, "project.xml"));
             File.WriteAllText(Path.Combine(home, "quadconfig", "project.xml"), _edit == null ? project : _edit(project));
+            if (_plugins != null)
+            {
+                Directory.CreateDirectory(Path.Combine(home, "quadconfig", "plugins"));
+                foreach (string f in Directory.GetFiles(_plugins))
+                    File.Copy(f, Path.Combine(home, "quadconfig", "plugins", Path.GetFileName(f)));
+            }
 
             ProcessStartInfo psi = new ProcessStartInfo("mono");
             psi.Arguments = "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Quadconverter.exe") + "\" 230 " + _mode + " \"" +

@@ -144,8 +144,8 @@ namespace Tests.Editor
                 Assert.Equal("Wohnzimmer", folder.Nodes[0].Text);
                 foreach (DockContent panel in new DockContent[] { Panel<FDockTree>(form), Panel<FDockGrid>(form), Panel<FDockSub>(form), Panel<FDockMsg>(form), Panel<FDockPreview>(form) })
                     Assert.True(panel.Visible, panel.Name);
-                // logged while the project loaded, before the message panel existed
-                Assert.Contains(Find<ListView>(Panel<FDockMsg>(form)).Items.Cast<ListViewItem>(), i => i.Text.Contains("plugin_config.dll"));
+                // the service plug-in's config class is installed (stubs/QuadServiceConfig)
+                Assert.DoesNotContain(Find<ListView>(Panel<FDockMsg>(form)).Items.Cast<ListViewItem>(), i => i.Text.Contains("plugin_config.dll"));
             }
             finally
             {
@@ -354,6 +354,45 @@ namespace Tests.Editor
             {
                 form.Close();
             }
+        }
+
+        /// <summary>
+        /// The sample's Service instance gets its object through the grid row of its config class
+        /// (stubs/QuadServiceConfig); the saved data file reaches the converter's output.
+        /// </summary>
+        [Fact]
+        public void ServiceObjectSetInGridIsSavedAndSubmitted()
+        {
+            FDock form = Open();
+            string xml;
+            try
+            {
+                TreeNode node = Node(View(form, CQuadPlugin.DataType).Nodes, "Service");
+                node.TreeView.SelectedNode = node;
+                Pump();
+                CMyGrid grid = Find<CMyGrid>(Panel<FDockGrid>(form));
+                grid.SelectAndFocusProperty(grid.FindProperty(100), true);
+                OnDialog<FSelectObject>(d =>
+                {
+                    TreeView tv = (TreeView)d.Controls.Find("tvObjects", true)[0];
+                    tv.SelectedNode = Node(tv.Nodes, "Wohnzimmer");
+                    ((Button)d.Controls.Find("btnSelect", true)[0]).PerformClick();
+                });
+                Find<Button>(grid, true).PerformClick();
+                xml = Save(form);
+            }
+            finally
+            {
+                form.Close();
+            }
+            string plugins = Path.Combine(myDir, "home", "quadconfig", "plugins");
+            Assert.Contains("<myko id=\"100\" />", File.ReadAllText(Path.Combine(plugins, "quadservice_67.xml")));
+            Assert.DoesNotContain("<error ", File.ReadAllText(Path.Combine(plugins, "error.log")));
+            string log = Path.Combine(myDir, "error.log");
+            Assert.DoesNotContain("Plug-in", File.Exists(log) ? File.ReadAllText(log) : "");
+            string home = ConverterTests.Convert("submit", s => xml, plugins);
+            Assert.Contains("<state>0</state>", File.ReadAllText(Path.Combine(home, "quadconfig", "transfer", "transfer.log")));
+            Assert.Contains("<myko id=\"100\" />", File.ReadAllText(Path.Combine(home, "hsupload", "quad", "plugins", "project", "quadservice_67.xml")));
         }
 
         [Fact]
