@@ -15,14 +15,9 @@ namespace de.welvavia.config_net
   /// Main window: opens the project, holds the dock panel with the five panels and one view per
   /// data type (its objects in a tree built by the type's tree handler), and joins their events.
   /// </summary>
-  public class FDock : Form
+  public partial class FDock : Form
   {
     private static FDock MAIN = null;
-
-    private DockPanel dockPanel;
-    private MenuStrip msMain;
-    private ToolStripMenuItem miProject, miSave, miExit, miView;
-    private ContextMenuStrip cmsTree;
 
     private FDockTree _Tree;
     private FDockGrid _Grid;
@@ -44,69 +39,39 @@ namespace de.welvavia.config_net
     /// <summary>
     /// UI messages logged before the message panel exists: errors, warnings, messages.
     /// </summary>
-    private List<CacheMsgItem>[] _MsgCache = new List<CacheMsgItem>[] { new List<CacheMsgItem>(), new List<CacheMsgItem>(), new List<CacheMsgItem>() };
+    private List<CacheMsgItem>[] _MsgCache = new List<CacheMsgItem>[] {
+      new List<CacheMsgItem>(),
+      new List<CacheMsgItem>(),
+      new List<CacheMsgItem>()};
 
     public FDock()
     {
       MAIN = this;
       InitializeComponent();
-      CLog.Error.OnLogUI = delegate(string _msg, object _tag) { CacheMsg(0, _msg, _tag); };
-      CLog.Warn.OnLogUI = delegate(string _msg, object _tag) { CacheMsg(1, _msg, _tag); };
-      CLog.Msg.OnLogUI = delegate(string _msg, object _tag) { CacheMsg(2, _msg, _tag); };
-    }
-
-    private void InitializeComponent()
-    {
-      dockPanel = new DockPanel();
-      dockPanel.Dock = DockStyle.Fill;
-      dockPanel.DocumentStyle = DocumentStyle.DockingWindow;
-      msMain = new MenuStrip();
-      miProject = new ToolStripMenuItem("miProject") { Name = "miProject" };
-      miSave = new ToolStripMenuItem("miSave", null, miSave_Click) { Name = "miSave", ShortcutKeys = Keys.Control | Keys.S };
-      miExit = new ToolStripMenuItem("miExit", null, delegate { Close(); }) { Name = "miExit" };
-      miView = new ToolStripMenuItem("miView") { Name = "miView" };
-      miProject.DropDownItems.AddRange(new ToolStripItem[] { miSave, new ToolStripSeparator(), miExit });
-      msMain.Items.AddRange(new ToolStripItem[] { miProject, miView });
-
-      cmsTree = new ContextMenuStrip();
-      AddMenu("miNew1", miNew_Click);
-      AddMenu("miNew2", miNew_Click);
-      AddMenu("miNew3", miNew_Click);
-      AddMenu("miNew4", miNew_Click);
-      AddMenu("miNewFolder", miNewFolder_Click);
-      cmsTree.Items.Add(new ToolStripSeparator() { Name = "miSep3" });
-      AddMenu("miCut", delegate { SetCopy(CopyMode.Cut); });
-      AddMenu("miCopy", delegate { SetCopy(CopyMode.Copy); });
-      AddMenu("miPaste", miPaste_Click);
-      AddMenu("miDuplicate", miDuplicate_Click);
-      cmsTree.Items.Add(new ToolStripSeparator() { Name = "miSep1" });
-      AddMenu("miDelete", delegate { DeleteSelected(false); });
-      AddMenu("miDeleteWithLinks", delegate { DeleteSelected(true); });
-      AddMenu("miLinks", null);
-      cmsTree.Items.Add(new ToolStripSeparator() { Name = "miSep2" });
-      AddMenu("miMoveUp", delegate { MoveSelected(true); });
-      AddMenu("miMoveDown", delegate { MoveSelected(false); });
-      cmsTree.Items.Add(new ToolStripSeparator() { Name = "miSepExpand" });
-      AddMenu("miNodeExpand", delegate { _ActiveTree.SelectedNode.ExpandAll(); });
-      AddMenu("miNodeCollapse", delegate { _ActiveTree.SelectedNode.Collapse(); });
-      cmsTree.Opening += cmsTree_Opening;
       CTranslate.Lng.TranslatePopup(msMain.Items, "mainform");
       CTranslate.Lng.TranslatePopup(cmsTree.Items, "tree");
-
-      Controls.Add(dockPanel);
-      Controls.Add(msMain);
-      MainMenuStrip = msMain;
-      ClientSize = new Size(1024, 700);
       Text = CQCSystem.APP_NAME;
-      FormClosing += FDock_FormClosing;
-    }
-
-    private void AddMenu(string _name, EventHandler _click)
-    {
-      cmsTree.Items.Add(new ToolStripMenuItem(_name, null, _click) { Name = _name });
+      CLog.Error.OnLogUI = Error_OnLogUI;
+      CLog.Warn.OnLogUI = Warn_OnLogUI;
+      CLog.Msg.OnLogUI = Msg_OnLogUI;
     }
 
     #region messages
+    private void Error_OnLogUI(string _msg, object _tag)
+    {
+      CacheMsg(0, _msg, _tag);
+    }
+
+    private void Warn_OnLogUI(string _msg, object _tag)
+    {
+      CacheMsg(1, _msg, _tag);
+    }
+
+    private void Msg_OnLogUI(string _msg, object _tag)
+    {
+      CacheMsg(2, _msg, _tag);
+    }
+
     private void CacheMsg(int _kind, string _msg, object _tag)
     {
       lock (_MsgCache)
@@ -122,10 +87,22 @@ namespace de.welvavia.config_net
     {
       lock (_MsgCache)
       {
-        foreach (CacheMsgItem item in _MsgCache[0]) _Msg.LogError(item.Text, item.Tag);
-        foreach (CacheMsgItem item in _MsgCache[1]) _Msg.LogWarning(item.Text, item.Tag);
-        foreach (CacheMsgItem item in _MsgCache[2]) _Msg.LogMsg(item.Text, item.Tag);
-        foreach (List<CacheMsgItem> l in _MsgCache) l.Clear();
+        foreach (CacheMsgItem item in _MsgCache[0])
+        {
+          _Msg.LogError(item.Text, item.Tag);
+        }
+        foreach (CacheMsgItem item in _MsgCache[1])
+        {
+          _Msg.LogWarning(item.Text, item.Tag);
+        }
+        foreach (CacheMsgItem item in _MsgCache[2])
+        {
+          _Msg.LogMsg(item.Text, item.Tag);
+        }
+        foreach (List<CacheMsgItem> l in _MsgCache)
+        {
+          l.Clear();
+        }
         CLog.Error.OnLogUI = _Msg.LogError;
         CLog.Warn.OnLogUI = _Msg.LogWarning;
         CLog.Msg.OnLogUI = _Msg.LogMsg;
@@ -137,9 +114,12 @@ namespace de.welvavia.config_net
     /// </summary>
     private void Transfer_OnNewMsg(CTransferLogItem _item)
     {
-      if (_item.Type == 2) _Msg.LogError(_item.Message, _item);
-      else if (_item.Type == 1) _Msg.LogWarning(_item.Message, _item);
-      else _Msg.LogMsg(_item.Message, _item);
+      if (_item.Type == 2)
+        _Msg.LogError(_item.Message, _item);
+      else if (_item.Type == 1)
+        _Msg.LogWarning(_item.Message, _item);
+      else
+        _Msg.LogMsg(_item.Message, _item);
     }
     #endregion
 
@@ -151,23 +131,41 @@ namespace de.welvavia.config_net
     {
       CHsProject.Project = new CHsProject();
       CHsProject.Project.Open(_hs3File);
-      CHsProject.Project.OnProjectChanged = delegate { _Modified = true; };
-      CHsProject.Project.OnHS3Changed = delegate { BeginInvoke(new MethodInvoker(RefreshHS3)); };
+      CHsProject.Project.OnProjectChanged = Project_OnProjectChanged;
+      CHsProject.Project.OnHS3Changed = Project_OnHS3Changed;
       _Modified = false;
       Text = String.Format(CQCSystem.APP_TITLE, new FileInfo(_hs3File).Name);
     }
 
+    private void Project_OnProjectChanged()
+    {
+      _Modified = true;
+    }
+
+    private void Project_OnHS3Changed()
+    {
+      BeginInvoke(new MethodInvoker(RefreshHS3));
+    }
+
     private void RefreshHS3()
     {
-      foreach (int type in new int[] { CHsCobjectInternal.DataType, CHsCobjectEIB.DataType, CHsArchive.DataType, CHsMsgArchive.DataType, CHsScene.DataType, CHsSequence.DataType, CHsCamArchive.DataType })
+      int[] types = new int[] {
+        CHsCobjectInternal.DataType,
+        CHsCobjectEIB.DataType,
+        CHsArchive.DataType,
+        CHsMsgArchive.DataType,
+        CHsScene.DataType,
+        CHsSequence.DataType,
+        CHsCamArchive.DataType};
+      foreach (int type in types)
       {
         RefreshWindow(type);
       }
     }
 
     /// <summary>
-    /// Builds the panels, each with this window as parent, in the saved layout (default.layout, else
-    /// the standard profile0.layout) or the default one.
+    /// Builds the panels, each with this window as parent, in the saved layout (default.layout; if
+    /// there is none, profile0.layout) or the default one.
     /// </summary>
     public void InitDockPanel()
     {
@@ -186,19 +184,22 @@ namespace de.welvavia.config_net
       foreach (DockContent dc in _Panels)
       {
         dc.HideOnClose = true;
-        ToolStripMenuItem mi = new ToolStripMenuItem(dc.Text) { Tag = dc, CheckOnClick = true };
-        mi.Click += delegate(object _s, EventArgs _e) { DockContent c = (DockContent)((ToolStripMenuItem)_s).Tag; if (((ToolStripMenuItem)_s).Checked) c.Show(dockPanel); else c.Hide(); };
+        ToolStripMenuItem mi = new ToolStripMenuItem(dc.Text);
+        mi.Tag = dc;
+        mi.CheckOnClick = true;
+        mi.Click += miViewPanel_Click;
         miView.DropDownItems.Add(mi);
       }
       _Tree.OnShowWindow = ShowWindow;
       _Grid.OnChange = Grid_OnChange;
-      _Sub.OnChange = delegate(object _obj) { _Grid.RefreshGrid(); };
+      _Sub.OnChange = Sub_OnChange;
       _Msg.OnSelect = SelectObject;
       CTransfer.State.OnNewMsg = Transfer_OnNewMsg;
 
       bool loaded = false;
       string layout = Path.Combine(CConfig.SettingsPath, "default.layout");
-      if (!File.Exists(layout)) layout = Path.Combine(CConfig.SettingsPath, "profile0.layout");
+      if (!File.Exists(layout))
+        layout = Path.Combine(CConfig.SettingsPath, "profile0.layout");
       if (File.Exists(layout))
       {
         try
@@ -227,9 +228,23 @@ namespace de.welvavia.config_net
     {
       foreach (DockContent dc in _Panels)
       {
-        if (dc.GetType().ToString() == _persistString) return dc;
+        if (dc.GetType().ToString() == _persistString)
+          return dc;
       }
       return null;
+    }
+
+    /// <summary>
+    /// A panel's entry in the view menu shows or hides it.
+    /// </summary>
+    private void miViewPanel_Click(object sender, EventArgs e)
+    {
+      ToolStripMenuItem mi = (ToolStripMenuItem)sender;
+      DockContent c = (DockContent)mi.Tag;
+      if (mi.Checked)
+        c.Show(dockPanel);
+      else
+        c.Hide();
     }
 
     /// <summary>
@@ -239,7 +254,8 @@ namespace de.welvavia.config_net
     {
       foreach (ToolStripItem mi in miView.DropDownItems)
       {
-        if (mi.Tag == _panel) ((ToolStripMenuItem)mi).Checked = _panel.Visible;
+        if (mi.Tag == _panel)
+          ((ToolStripMenuItem)mi).Checked = _panel.Visible;
       }
     }
 
@@ -249,9 +265,15 @@ namespace de.welvavia.config_net
       _Modified = false;
     }
 
+    private void miExit_Click(object sender, EventArgs e)
+    {
+      Close();
+    }
+
     private void FDock_FormClosing(object sender, FormClosingEventArgs e)
     {
-      if (_Modified) miSave_Click(null, null);
+      if (_Modified)
+        miSave_Click(null, null);
       CConfig.WindowState = (WindowState == FormWindowState.Normal) ? 2 : (WindowState == FormWindowState.Minimized) ? 3 : 1;
       CConfig.SaveConfigData();
       try
@@ -273,7 +295,8 @@ namespace de.welvavia.config_net
     public void ShowWindow(int _type)
     {
       CStructureItem si = CHsProject.Project.TreeStructure.GetObject(_type);
-      if (si == null) return;
+      if (si == null)
+        return;
       DockContent dc;
       if (!_Views.TryGetValue(_type, out dc) || dc.IsDisposed)
       {
@@ -288,11 +311,11 @@ namespace de.welvavia.config_net
         tv.AllowDrop = true;
         tv.ShowNodeToolTips = true;
         tv.AfterSelect += tv_AfterSelect;
-        tv.MouseDown += delegate(object _s, MouseEventArgs _e) { _ActiveTree = tv; if (_e.Button == MouseButtons.Right && tv.GetNodeAt(_e.Location) != null) tv.SelectedNode = tv.GetNodeAt(_e.Location); };
-        tv.Enter += delegate { _ActiveTree = tv; };
-        tv.ItemDrag += delegate(object _s, ItemDragEventArgs _e) { tv.SelectedNode = (TreeNode)_e.Item; tv.DoDragDrop(_e.Item, DragDropEffects.Move); };
-        tv.DragOver += delegate(object _s, DragEventArgs _e) { _e.Effect = CanDropNode(_e.Data.GetData(typeof(TreeNode)) as TreeNode, DropTarget(tv, _e)) ? DragDropEffects.Move : DragDropEffects.None; };
-        tv.DragDrop += delegate(object _s, DragEventArgs _e) { _ActiveTree = tv; DropNode(_e.Data.GetData(typeof(TreeNode)) as TreeNode, DropTarget(tv, _e)); };
+        tv.MouseDown += tv_MouseDown;
+        tv.Enter += tv_Enter;
+        tv.ItemDrag += tv_ItemDrag;
+        tv.DragOver += tv_DragOver;
+        tv.DragDrop += tv_DragDrop;
         dc.Controls.Add(tv);
         _Views[_type] = dc;
         BuildTree(tv);
@@ -312,7 +335,8 @@ namespace de.welvavia.config_net
         TreeView tv = (TreeView)dc.Controls[0];
         CMetaObject sel = (tv.SelectedNode != null) ? tv.SelectedNode.Tag as CMetaObject : null;
         MAIN.BuildTree(tv);
-        if (sel != null && sel.Node != null && sel.Node.TreeView == tv) tv.SelectedNode = sel.Node;
+        if (sel != null && sel.Node != null && sel.Node.TreeView == tv)
+          tv.SelectedNode = sel.Node;
       }
     }
 
@@ -334,7 +358,8 @@ namespace de.welvavia.config_net
         _BuildType = type;
         List<CMetaObject> data = CHsProject.Project.GetData(type);
         handler.CreateTree(root, (data != null) ? data : new List<CMetaObject>());
-        if (si.MyTreeSorter != null) _tv.TreeViewNodeSorter = si.MyTreeSorter;
+        if (si.MyTreeSorter != null)
+          _tv.TreeViewNodeSorter = si.MyTreeSorter;
       }
       finally
       {
@@ -371,6 +396,19 @@ namespace de.welvavia.config_net
       return tn.Tag as CFolder;
     }
 
+    private void tv_MouseDown(object sender, MouseEventArgs e)
+    {
+      TreeView tv = (TreeView)sender;
+      _ActiveTree = tv;
+      if (e.Button == MouseButtons.Right && tv.GetNodeAt(e.Location) != null)
+        tv.SelectedNode = tv.GetNodeAt(e.Location);
+    }
+
+    private void tv_Enter(object sender, EventArgs e)
+    {
+      _ActiveTree = (TreeView)sender;
+    }
+
     /// <summary>
     /// The selected node shows in the grid, its sub elements in FDockSub and its preview.
     /// </summary>
@@ -389,7 +427,8 @@ namespace de.welvavia.config_net
           _Sub.ShowObjectList(obj, CHsProject.Project.TreeStructure.GetObject(obj.Structure.SubChilds[0]));
         else
           _Sub.Clear();
-        if (obj.HasPreview()) _Preview.ShowPreview(obj);
+        if (obj.HasPreview())
+          _Preview.ShowPreview(obj);
       }
       else
       {
@@ -399,14 +438,16 @@ namespace de.welvavia.config_net
         {
           _Grid.ShowObject(tag);
           _FolderPreviews.TryGetValue(tag as CFolder, out preview);
-          if (String.IsNullOrEmpty(preview)) preview = si.FolderPreview;
+          if (String.IsNullOrEmpty(preview))
+            preview = si.FolderPreview;
         }
         else
         {
           _Grid.Clear();
         }
         _Sub.Clear();
-        if (!String.IsNullOrEmpty(preview)) _Preview.ShowPreview(Path.Combine(CConfig.ImagesPath, preview));
+        if (!String.IsNullOrEmpty(preview))
+          _Preview.ShowPreview(Path.Combine(CConfig.ImagesPath, preview));
       }
     }
 
@@ -418,9 +459,15 @@ namespace de.welvavia.config_net
         obj.Node.Text = obj.ToNodeString();
         obj.Node.ToolTipText = obj.GetToolTipText();
         obj.Node.ImageKey = obj.Node.SelectedImageKey = obj.GetIconKey();
-        if (obj.HasPreview()) _Preview.ShowPreview(obj);
+        if (obj.HasPreview())
+          _Preview.ShowPreview(obj);
       }
       _Sub.RefrehsList();
+    }
+
+    private void Sub_OnChange(object _obj)
+    {
+      _Grid.RefreshGrid();
     }
 
     /// <summary>
@@ -428,7 +475,8 @@ namespace de.welvavia.config_net
     /// </summary>
     public void SelectObject(CMetaObject _obj)
     {
-      if (_obj == null) return;
+      if (_obj == null)
+        return;
       int type = (_obj.GetRootItemType() != _obj.ItemType) ? _obj.GetRootItemType() : _obj.GetDataType();
       ShowWindow(type);
       if (_obj.Node != null && _obj.Node.TreeView != null)
@@ -457,24 +505,57 @@ namespace de.welvavia.config_net
         return;
       }
       _Copy.Dest = node;
-      if (type == CQuadDeviceTemplate.DataType) CQuadDeviceTemplate.CreatePopup(node, tag, cmsTree);
-      else if (type == CQuadPluginTemplate.DataType) CQuadPluginTemplate.CreatePopup(node, tag, cmsTree);
-      else switch (type)
+      if (type == CQuadDeviceTemplate.DataType)
+        CQuadDeviceTemplate.CreatePopup(node, tag, cmsTree);
+      else if (type == CQuadPluginTemplate.DataType)
+        CQuadPluginTemplate.CreatePopup(node, tag, cmsTree);
+      else
       {
-        case CQuadUser.DataType: CQuadUser.CreatePopup(node, tag, cmsTree, _Copy); break;
-        case CQuadDevice.DataType: CQuadDevice.CreatePopup(node, tag, cmsTree, _Copy); break;
-        case CQuadRoom.DataType: CQuadRoom.CreatePopup(node, tag, cmsTree, _Copy); break;
-        case CQuadMenu.DataType: CQuadMenu.CreatePopup(node, tag, cmsTree, _Copy); break;
-        case CQuadFunction.DataType: CQuadFunction.CreatePopup(node, tag, cmsTree, _Copy); break;
-        case CQuadPlugin.DataType: CQuadPlugin.CreatePopup(node, tag, cmsTree, _Copy); break;
-        case CQuadMyTouch.DataType: CQuadMyTouch.CreatePopup(node, tag, cmsTree, _Copy); break;
-        case CQuadBrowser.DataType: CQuadBrowser.CreatePopup(node, tag, cmsTree, _Copy); break;
-        case CQuadHeader.DataType: CQuadHeader.CreatePopup(node, tag, cmsTree); break;
-        case CQuadBgImages.DataType: CQuadBgImages.CreatePopup(node, tag, cmsTree); break;
-        case CQuadBrowserSetting.DataType: CQuadBrowserSetting.CreatePopup(node, tag, cmsTree); break;
-        case CQuadDesigns.DataType: CQuadDesigns.CreatePopup(node, tag, cmsTree); break;
-        case CQuadGIPC.DataType: CQuadGIPC.CreatePopup(node, tag, cmsTree); break;
-        default: CMetaObject.CreateReadOnlyPopup(node, tag, cmsTree); break;
+        switch (type)
+        {
+          case CQuadUser.DataType:
+            CQuadUser.CreatePopup(node, tag, cmsTree, _Copy);
+            break;
+          case CQuadDevice.DataType:
+            CQuadDevice.CreatePopup(node, tag, cmsTree, _Copy);
+            break;
+          case CQuadRoom.DataType:
+            CQuadRoom.CreatePopup(node, tag, cmsTree, _Copy);
+            break;
+          case CQuadMenu.DataType:
+            CQuadMenu.CreatePopup(node, tag, cmsTree, _Copy);
+            break;
+          case CQuadFunction.DataType:
+            CQuadFunction.CreatePopup(node, tag, cmsTree, _Copy);
+            break;
+          case CQuadPlugin.DataType:
+            CQuadPlugin.CreatePopup(node, tag, cmsTree, _Copy);
+            break;
+          case CQuadMyTouch.DataType:
+            CQuadMyTouch.CreatePopup(node, tag, cmsTree, _Copy);
+            break;
+          case CQuadBrowser.DataType:
+            CQuadBrowser.CreatePopup(node, tag, cmsTree, _Copy);
+            break;
+          case CQuadHeader.DataType:
+            CQuadHeader.CreatePopup(node, tag, cmsTree);
+            break;
+          case CQuadBgImages.DataType:
+            CQuadBgImages.CreatePopup(node, tag, cmsTree);
+            break;
+          case CQuadBrowserSetting.DataType:
+            CQuadBrowserSetting.CreatePopup(node, tag, cmsTree);
+            break;
+          case CQuadDesigns.DataType:
+            CQuadDesigns.CreatePopup(node, tag, cmsTree);
+            break;
+          case CQuadGIPC.DataType:
+            CQuadGIPC.CreatePopup(node, tag, cmsTree);
+            break;
+          default:
+            CMetaObject.CreateReadOnlyPopup(node, tag, cmsTree);
+            break;
+        }
       }
       CMetaObject.AfterCreatePopup(cmsTree);
       ToolStripMenuItem links = (ToolStripMenuItem)cmsTree.Items["miLinks"];
@@ -483,10 +564,18 @@ namespace de.welvavia.config_net
       {
         foreach (CMetaObject lo in (tag as CMetaObject).GetLinkedList())
         {
-          CMetaObject target = lo;
-          links.DropDownItems.Add(lo.ToString(), null, delegate { SelectObject(target); });
+          ToolStripItem li = links.DropDownItems.Add(lo.ToString(), null, miLink_Click);
+          li.Tag = lo;
         }
       }
+    }
+
+    /// <summary>
+    /// An entry of the links submenu selects the linked object it holds in its Tag.
+    /// </summary>
+    private void miLink_Click(object sender, EventArgs e)
+    {
+      SelectObject((CMetaObject)((ToolStripItem)sender).Tag);
     }
 
     /// <summary>
@@ -506,8 +595,10 @@ namespace de.welvavia.config_net
         obj.SetPID(parent.ID);
         obj.LearnFromParent(parent);
       }
-      if (!obj.AfterInit(mtag)) return;
-      if (parent != null) obj.SetAsParent(parent, -1);
+      if (!obj.AfterInit(mtag))
+        return;
+      if (parent != null)
+        obj.SetAsParent(parent, -1);
       obj.Update();
       CHsProject.Project.AddNewItem(obj);
       AddNode(obj, parentNode, -1);
@@ -519,7 +610,10 @@ namespace de.welvavia.config_net
     private TreeNode AddNode(CMetaObject _obj, TreeNode _parent, int _index)
     {
       TreeNode tn = new TreeNode(_obj.ToNodeString());
-      if (_index < 0) _parent.Nodes.Add(tn); else _parent.Nodes.Insert(_index, tn);
+      if (_index < 0)
+        _parent.Nodes.Add(tn);
+      else
+        _parent.Nodes.Insert(_index, tn);
       CMyTreeNodes.InitNewTreeNode(tn, _obj, cmsTree);
       return tn;
     }
@@ -533,6 +627,16 @@ namespace de.welvavia.config_net
       _Grid.GridFocus();
     }
 
+    private void miCut_Click(object sender, EventArgs e)
+    {
+      SetCopy(CopyMode.Cut);
+    }
+
+    private void miCopy_Click(object sender, EventArgs e)
+    {
+      SetCopy(CopyMode.Copy);
+    }
+
     private void SetCopy(CopyMode _mode)
     {
       _Copy.Src = _ActiveTree.SelectedNode;
@@ -543,7 +647,8 @@ namespace de.welvavia.config_net
     {
       TreeNode dest = _ActiveTree.SelectedNode;
       _Copy.Dest = dest;
-      if (!CMetaObject.CanPaste(_Copy, dest.Tag, true)) return;
+      if (!CMetaObject.CanPaste(_Copy, dest.Tag, true))
+        return;
       if (_Copy.Mode == CopyMode.Cut)
       {
         MoveNode(_Copy.Src, dest, _Copy);
@@ -573,9 +678,11 @@ namespace de.welvavia.config_net
       if (_src.Tag is CMetaObject)
       {
         CMetaObject obj = _src.Tag as CMetaObject;
-        if (!obj.BeforeClone(_copy)) return;
+        if (!obj.BeforeClone(_copy))
+          return;
         CMetaObject clone = CHsProject.Project.DuplicateItem(obj);
-        if (clone == null) return;
+        if (clone == null)
+          return;
         AddNode(clone, _dest, _index);
         clone.UpdatePathFromNode();
         clone.AfterClone(_copy, null);
@@ -600,24 +707,44 @@ namespace de.welvavia.config_net
       if (_src.Tag is CMetaObject && _dest.Tag is CMetaObject)
       {
         CMetaObject dest = _dest.Tag as CMetaObject;
-        if (dest.CanDrop(_src.Tag as CMetaObject, DropDestination.Tree, 0)) dest.Drop(_src.Tag as CMetaObject, DropDestination.Tree, 0);
+        if (dest.CanDrop(_src.Tag as CMetaObject, DropDestination.Tree, 0))
+          dest.Drop(_src.Tag as CMetaObject, DropDestination.Tree, 0);
         return;
       }
       CMetaObject obj = _src.Tag as CMetaObject;
-      if (obj != null) obj.BeforeMove(_dest.Tag, _copy);
+      if (obj != null)
+        obj.BeforeMove(_dest.Tag, _copy);
       _src.Remove();
       _dest.Nodes.Add(_src);
-      if (obj != null) obj.AfterMove(_dest.Tag, _copy);
-      if (_src.Tag is CFolder) (_src.Tag as CFolder).UpdateAllChildren();
+      if (obj != null)
+        obj.AfterMove(_dest.Tag, _copy);
+      if (_src.Tag is CFolder)
+        (_src.Tag as CFolder).UpdateAllChildren();
       _src.TreeView.SelectedNode = _src;
       CHsProject.Project.Modify();
+    }
+
+    private void miDelete_Click(object sender, EventArgs e)
+    {
+      DeleteSelected(false);
+    }
+
+    private void miDeleteWithLinks_Click(object sender, EventArgs e)
+    {
+      DeleteSelected(true);
     }
 
     private void DeleteSelected(bool _withLinks)
     {
       TreeNode sel = _ActiveTree.SelectedNode;
-      if (sel == null || sel.Tag is CTreeRoot) return;
-      if (CConfig.AskBeforeDelete && MessageBox.Show(String.Format(CTranslate.Lng.Translate("#msg.delete"), sel.Text), CTranslate.Lng.Translate("#msg.msg"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
+      if (sel == null || sel.Tag is CTreeRoot)
+        return;
+      if (CConfig.AskBeforeDelete)
+      {
+        string question = String.Format(CTranslate.Lng.Translate("#msg.delete"), sel.Text);
+        if (MessageBox.Show(question, CTranslate.Lng.Translate("#msg.msg"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+          return;
+      }
       DeleteNode(sel, _withLinks);
       sel.Remove();
       _Grid.Clear();
@@ -632,23 +759,65 @@ namespace de.welvavia.config_net
         DeleteNode(_node.Nodes[i], _withLinks);
       }
       CMetaObject obj = _node.Tag as CMetaObject;
-      if (obj != null && obj.AllowDelete()) CHsProject.Project.Delete(obj, _withLinks);
+      if (obj != null && obj.AllowDelete())
+        CHsProject.Project.Delete(obj, _withLinks);
+    }
+
+    private void miMoveUp_Click(object sender, EventArgs e)
+    {
+      MoveSelected(true);
+    }
+
+    private void miMoveDown_Click(object sender, EventArgs e)
+    {
+      MoveSelected(false);
     }
 
     private void MoveSelected(bool _up)
     {
       TreeNode sel = _ActiveTree.SelectedNode;
       CMetaObject obj = sel.Tag as CMetaObject;
-      if (obj == null || !(_up ? obj.MoveUp() : obj.MoveDown())) return;
+      if (obj == null || !(_up ? obj.MoveUp() : obj.MoveDown()))
+        return;
       TreeNode parent = sel.Parent;
       int index = sel.Index + (_up ? -1 : 1);
       sel.Remove();
       parent.Nodes.Insert(index, sel);
       _ActiveTree.SelectedNode = sel;
     }
+
+    private void miNodeExpand_Click(object sender, EventArgs e)
+    {
+      _ActiveTree.SelectedNode.ExpandAll();
+    }
+
+    private void miNodeCollapse_Click(object sender, EventArgs e)
+    {
+      _ActiveTree.SelectedNode.Collapse();
+    }
     #endregion
 
     #region drag and drop
+    private void tv_ItemDrag(object sender, ItemDragEventArgs e)
+    {
+      TreeView tv = (TreeView)sender;
+      tv.SelectedNode = (TreeNode)e.Item;
+      tv.DoDragDrop(e.Item, DragDropEffects.Move);
+    }
+
+    private void tv_DragOver(object sender, DragEventArgs e)
+    {
+      TreeView tv = (TreeView)sender;
+      e.Effect = CanDropNode(e.Data.GetData(typeof(TreeNode)) as TreeNode, DropTarget(tv, e)) ? DragDropEffects.Move : DragDropEffects.None;
+    }
+
+    private void tv_DragDrop(object sender, DragEventArgs e)
+    {
+      TreeView tv = (TreeView)sender;
+      _ActiveTree = tv;
+      DropNode(e.Data.GetData(typeof(TreeNode)) as TreeNode, DropTarget(tv, e));
+    }
+
     private TreeNode DropTarget(TreeView _tv, DragEventArgs _e)
     {
       return _tv.GetNodeAt(_tv.PointToClient(new Point(_e.X, _e.Y)));
@@ -660,11 +829,13 @@ namespace de.welvavia.config_net
     /// </summary>
     private bool CanDropNode(TreeNode _src, TreeNode _dest)
     {
-      if (_src == null || _dest == null || _src == _dest) return false;
+      if (_src == null || _dest == null || _src == _dest)
+        return false;
       if (_dest.Tag is CMetaObject)
         return (_src.Tag is CMetaObject) && (_dest.Tag as CMetaObject).CanDrop(_src.Tag as CMetaObject, DropDestination.Tree, 0);
       CCopyStructure copy = DragCopy(_src, _dest);
-      if (_src.Tag is CFolder) return (_src.TreeView == _dest.TreeView) && CMetaObject.CanPaste(copy, _dest.Tag, false);
+      if (_src.Tag is CFolder)
+        return (_src.TreeView == _dest.TreeView) && CMetaObject.CanPaste(copy, _dest.Tag, false);
       CStructureItem si = CHsProject.Project.TreeStructure.GetObject((int)_dest.TreeView.Tag);
       int[] allowed = (_dest.Tag is CTreeRoot) ? si.AllowDragDropOnRoot : si.AllowDragDropOnFolder;
       return (_src.Tag is CMetaObject) && (allowed != null) && (Array.IndexOf(allowed, (_src.Tag as CMetaObject).ItemType) >= 0)
@@ -682,14 +853,16 @@ namespace de.welvavia.config_net
 
     private void DropNode(TreeNode _src, TreeNode _dest)
     {
-      if (!CanDropNode(_src, _dest)) return;
+      if (!CanDropNode(_src, _dest))
+        return;
       if (_src.TreeView == _dest.TreeView || _dest.Tag is CMetaObject)
       {
         MoveNode(_src, _dest, DragCopy(_src, _dest));
         return;
       }
       CMetaObject obj = CHsProject.Project.CreateItem((int)_dest.TreeView.Tag, true);
-      if (obj == null || !obj.AfterInit(_src.Tag)) return;
+      if (obj == null || !obj.AfterInit(_src.Tag))
+        return;
       CHsProject.Project.AddNewItem(obj);
       AddNode(obj, _dest, -1);
       obj.UpdatePathFromNode();
