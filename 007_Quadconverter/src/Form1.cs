@@ -10,21 +10,23 @@ namespace Quadconverter
     /// The converter's window: shows the lines CLog hands it and runs the conversion once it is
     /// shown.
     /// </summary>
-    public class Form1 : Form
+    public partial class Form1 : Form
     {
         public static Form1 form = null;
-        private RichTextBox myLog;
 
         public Form1()
         {
             form = this;
-            Text = "Quadconverter";
-            Size = new Size(640, 480);
-            myLog = new RichTextBox();
-            myLog.Dock = DockStyle.Fill;
-            myLog.ReadOnly = true;
-            Controls.Add(myLog);
-            Shown += delegate { new Thread(convert).Start(); };
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The conversion runs in its own thread once the window is shown, so the window can show
+        /// the log meanwhile.
+        /// </summary>
+        private void Form1_Shown(object sender, EventArgs e)
+        {
+            new Thread(convert).Start();
         }
 
         /// <summary>
