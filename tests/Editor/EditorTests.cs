@@ -63,10 +63,13 @@ namespace Tests.Editor
             return form;
         }
 
-        /// <summary>Lets the window handle its messages (a preview loads asynchronously).</summary>
-        static void Pump()
+        /// <summary>
+        /// Lets the window handle its messages; with _done, until it holds (a preview loads
+        /// asynchronously, and Mono's PictureBox refuses a second load while one runs).
+        /// </summary>
+        static void Pump(Func<bool> _done = null)
         {
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < 20 || (_done != null && !_done() && i < 1000); i++)
             {
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(10);
@@ -280,9 +283,12 @@ namespace Tests.Editor
             FDock form = Open();
             try
             {
+                PictureBox preview = Find<PictureBox>(Panel<FDockPreview>(form));
                 TreeNode node = Node(View(form, CQuadMenu.DataType).Nodes, "Rooms");
+                Pump(() => preview.Visible);
+                object root = preview.Image;
                 node.TreeView.SelectedNode = node;
-                Pump();
+                Pump(() => preview.Image != root);
                 CQuadMenu menu = node.Tag as CQuadMenu;
                 CMyGrid grid = Find<CMyGrid>(Panel<FDockGrid>(form));
                 grid.SelectAndFocusProperty(grid.FindProperty(41), true);
