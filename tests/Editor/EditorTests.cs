@@ -125,6 +125,27 @@ namespace Tests.Editor
             Pump();
         }
 
+        /// <summary>Selects the node in its view and the grid's row of the field (after _done, see Pump).</summary>
+        static CMyGrid Row(FDock _form, TreeNode _node, int _field, Func<bool> _done = null)
+        {
+            _node.TreeView.SelectedNode = _node;
+            Pump(_done);
+            CMyGrid grid = Find<CMyGrid>(Panel<FDockGrid>(_form));
+            grid.SelectAndFocusProperty(grid.FindProperty(_field), true);
+            return grid;
+        }
+
+        /// <summary>Chooses the object in the selection dialog once the grid has opened it.</summary>
+        static void PickObject(string _text)
+        {
+            OnDialog<FSelectObject>(d =>
+            {
+                TreeView tv = (TreeView)d.Controls.Find("tvObjects", true)[0];
+                tv.SelectedNode = Node(tv.Nodes, _text);
+                ((Button)d.Controls.Find("btnSelect", true)[0]).PerformClick();
+            });
+        }
+
         string Save(FDock _form)
         {
             ((ToolStripMenuItem)_form.MainMenuStrip.Items["miProject"]).DropDownItems["miSave"].PerformClick();
@@ -208,10 +229,7 @@ namespace Tests.Editor
             try
             {
                 TreeNode room = Node(View(form, CQuadRoom.DataType).Nodes, "Living room");
-                room.TreeView.SelectedNode = room;
-                Pump();
-                CMyGrid grid = Find<CMyGrid>(Panel<FDockGrid>(form));
-                grid.SelectAndFocusProperty(grid.FindProperty(10), true);
+                CMyGrid grid = Row(form, room, 10);
                 Find<TextBox>(grid, true).Text = "Kitchen";
                 grid.SelectAndFocusProperty(grid.FindProperty(13), true);
                 Assert.Equal("Kitchen", (room.Tag as CQuadRoom).Caption);
@@ -231,10 +249,7 @@ namespace Tests.Editor
             try
             {
                 TreeNode room = Node(View(form, CQuadRoom.DataType).Nodes, "Living room");
-                room.TreeView.SelectedNode = room;
-                Pump();
-                CMyGrid grid = Find<CMyGrid>(Panel<FDockGrid>(form));
-                grid.SelectAndFocusProperty(grid.FindProperty(12), true);
+                CMyGrid grid = Row(form, room, 12);
                 OnDialog<FGroupSelector>(dlg =>
                 {
                     ((Button)dlg.Controls.Find("btnNothing", true)[0]).PerformClick();
@@ -287,19 +302,11 @@ namespace Tests.Editor
                 TreeNode node = Node(View(form, CQuadMenu.DataType).Nodes, "Rooms");
                 Pump(() => preview.Visible);
                 object root = preview.Image;
-                node.TreeView.SelectedNode = node;
-                Pump(() => preview.Image != root);
+                CMyGrid grid = Row(form, node, 41, () => preview.Image != root);
                 CQuadMenu menu = node.Tag as CQuadMenu;
-                CMyGrid grid = Find<CMyGrid>(Panel<FDockGrid>(form));
-                grid.SelectAndFocusProperty(grid.FindProperty(41), true);
                 Key(grid, Keys.Delete);
                 Assert.Equal(0, menu.Room.GetID());
-                OnDialog<FSelectObject>(d =>
-                {
-                    TreeView tv = (TreeView)d.Controls.Find("tvObjects", true)[0];
-                    tv.SelectedNode = Node(tv.Nodes, "Living room");
-                    ((Button)d.Controls.Find("btnSelect", true)[0]).PerformClick();
-                });
+                PickObject("Living room");
                 Find<Button>(grid, true).PerformClick();
                 Assert.Equal(64, menu.Room.GetID());
 
@@ -376,17 +383,8 @@ namespace Tests.Editor
             string xml;
             try
             {
-                TreeNode node = Node(View(form, CQuadPlugin.DataType).Nodes, "Service");
-                node.TreeView.SelectedNode = node;
-                Pump();
-                CMyGrid grid = Find<CMyGrid>(Panel<FDockGrid>(form));
-                grid.SelectAndFocusProperty(grid.FindProperty(100), true);
-                OnDialog<FSelectObject>(d =>
-                {
-                    TreeView tv = (TreeView)d.Controls.Find("tvObjects", true)[0];
-                    tv.SelectedNode = Node(tv.Nodes, "Wohnzimmer");
-                    ((Button)d.Controls.Find("btnSelect", true)[0]).PerformClick();
-                });
+                CMyGrid grid = Row(form, Node(View(form, CQuadPlugin.DataType).Nodes, "Service"), 100);
+                PickObject("Wohnzimmer");
                 Find<Button>(grid, true).PerformClick();
                 xml = Save(form);
             }
