@@ -24,12 +24,10 @@ namespace VisualHint.SmartPropertyGrid
 		public delegate void PropertyChangedEventHandler(object sender, PropertyChangedEventArgs e);
 		public delegate void PropertyButtonClickedEventHandler(object sender, PropertyButtonClickedEventArgs e);
 		public delegate void PropertyExpandedEventHandler(object sender, PropertyExpandedEventArgs e);
-		public delegate void ValueValidationEventHandler(object sender, ValueValidationEventArgs e);
 
 		public event PropertyChangedEventHandler PropertyChanged;
 		public event PropertyButtonClickedEventHandler PropertyButtonClicked;
 		public event PropertyExpandedEventHandler PropertyExpanded;
-		public event ValueValidationEventHandler ValueValidation;
 
 		private readonly List<Property> myRoots = new List<Property>();
 		private readonly List<Property> myRows = new List<Property>();
@@ -50,8 +48,6 @@ namespace VisualHint.SmartPropertyGrid
 		private DisplayModes myDisplayMode = DisplayModes.Categorized;
 		private NavigationKeyModes myNavigationKeyMode = NavigationKeyModes.StandardEx;
 		private ToolTipModes myToolTipMode = ToolTipModes.StatusBar;
-		private bool myToolbarVisible = true;
-		private bool myCommentsVisible = true;
 		private string myToolTipText = "";
 
 		/// <summary>The row area: focusable, drawn by the grid, scrolls its rows.</summary>
@@ -111,31 +107,26 @@ namespace VisualHint.SmartPropertyGrid
 
 		public bool ToolbarVisibility
 		{
-			get { return myToolbarVisible; }
-			set { myToolbarVisible = value; myToolbar.Visible = value; }
+			set { myToolbar.Visible = value; }
 		}
 
 		public bool CommentsVisibility
 		{
-			get { return myCommentsVisible; }
-			set { myCommentsVisible = value; myComment.Visible = value; }
+			set { myComment.Visible = value; }
 		}
 
 		public int CommentsHeight
 		{
-			get { return myComment.Height; }
 			set { myComment.Height = value; }
 		}
 
 		public NavigationKeyModes NavigationKeyMode
 		{
-			get { return myNavigationKeyMode; }
 			set { myNavigationKeyMode = value; }
 		}
 
 		public ToolTipModes ToolTipMode
 		{
-			get { return myToolTipMode; }
 			set { myToolTipMode = value; }
 		}
 
@@ -689,8 +680,6 @@ namespace VisualHint.SmartPropertyGrid
 
 		protected virtual void OnValueValidation(ValueValidationEventArgs e)
 		{
-			if (ValueValidation != null)
-				ValueValidation(this, e);
 		}
 		#endregion
 	}
