@@ -38,7 +38,6 @@ namespace de.welvavia.config_lib {
 		/// Setting the language discards all texts read so far, so it must be set before Open.
 		/// </summary>
 		public string LanguageCode {
-			get { return _LanguageCode; }
 			set {
 				_LanguageCode = value;
 				_Texts = new Dictionary<string, string>();

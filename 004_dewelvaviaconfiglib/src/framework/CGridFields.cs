@@ -118,10 +118,6 @@ namespace de.welvavia.config_framework {
 			get { return _Items.Count; }
 		}
 
-		public void Add(CGridFieldBase _field) {
-			_Items.Add(_field);
-		}
-
 		public CGridFieldBase GetItem(int _idx) {
 			if(_idx < 0 || _idx >= _Items.Count) return null;
 			return _Items[_idx];

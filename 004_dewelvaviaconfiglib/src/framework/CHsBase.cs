@@ -2,7 +2,7 @@ namespace de.welvavia.config_framework {
 
 	/// <summary>
 	/// Base of the editor's data objects, as plug-ins see them: the object's id, the id of its
-	/// parent (PID) and of its group (GID), and its kind (ItemType, one of CHsConstants.DataType).
+	/// parent (PID) and its kind (ItemType, one of CHsConstants.DataType).
 	/// </summary>
 	public class CHsBase {
 
@@ -16,13 +16,9 @@ namespace de.welvavia.config_framework {
 		#region PROPERTIES
 		public int ID {
 			get { return _ID; }
-			set { _ID = value; }
 		}
 		public int PID {
 			get { return _PID; }
-		}
-		public int GID {
-			get { return _GID; }
 		}
 		public int ItemType {
 			get { return _ItemType; }

@@ -5,7 +5,6 @@ namespace de.welvavia.config_framework {
 	/// an Error is among them.
 	/// </summary>
 	public enum EPluginErrorMsgType : int {
-		Warning = 1,
 		Error   = 2
 	}
 

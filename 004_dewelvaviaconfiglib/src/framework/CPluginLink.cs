@@ -3,22 +3,14 @@ using de.welvavia.config_lib;
 namespace de.welvavia.config_framework {
 
 	/// <summary>
-	/// Kind of object a plug-in links to. Most values are the item type of that object
-	/// (CHsConstants.DataType), so the editor lists objects of that type and the converter reads the
-	/// value from links.xml. Archive links pick an entry of an archive (its item type), AnyOBject an
-	/// internal or a bus object. PlugHandler and CEMonitoringWert stand for no single item type:
-	/// their links are exported with the item type of the linked object (a monitoring value with
-	/// its parent as well).
+	/// Kind of object a plug-in links to. Archive links pick an entry of an archive (its item
+	/// type), AnyOBject an internal or a bus object. PlugHandler and CEMonitoringWert stand for no
+	/// single item type: their links are exported with the item type of the linked object (a
+	/// monitoring value with its parent as well).
 	/// </summary>
 	public enum EExportedItemType : int {
 		None             = 0,
-		ObjectInternal   = 11001,
-		ObjectEIB        = 11002,
-		CamArchive       = 16100,
 		Archive          = 16201,
-		MsgArchive       = 16300,
-		Sequence         = 19001,
-		Scene            = 19101,
 		AnyOBject        = 911001,
 		PlugHandler      = 911002,
 		CEMonitoringWert = 911003
@@ -51,7 +43,6 @@ namespace de.welvavia.config_framework {
 			set { _ID = value; }
 		}
 		public string Text {
-			get { return _Text; }
 			set { _Text = value; }
 		}
 		#endregion

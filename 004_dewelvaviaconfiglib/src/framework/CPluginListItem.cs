@@ -3,19 +3,16 @@ using System.Collections.Generic;
 namespace de.welvavia.config_framework {
 
 	/// <summary>
-	/// One sub element of a plug-in, as the editor lists it: its id and its text. Tag is the
-	/// plug-in's own object.
+	/// One sub element of a plug-in, as the editor lists it: its id and its text.
 	/// </summary>
 	public class CPluginListItem {
 
 		public int ID       = 0;
 		public string Text  = string.Empty;
-		public object Tag   = null;
 
 		public CPluginListItem(int _id, string _text, object _tag) {
 			ID = _id;
 			Text = _text;
-			Tag = _tag;
 		}
 
 		public override string ToString() {

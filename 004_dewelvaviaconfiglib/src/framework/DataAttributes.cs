@@ -10,22 +10,7 @@ namespace de.welvavia.config_framework {
 	[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
 	public class DataPropertyAttribute : Attribute {
 
-		public string Text;
-		public int ID;
-		public int GroupID;
-		public string Member;
-		public string Name;
-		public string Comment;
-		public bool Visible;
-
 		public DataPropertyAttribute(string _text, int _id, int _groupID, string _member, string _name, string _comment, bool _visible) {
-			Text = _text;
-			ID = _id;
-			GroupID = _groupID;
-			Member = _member;
-			Name = _name;
-			Comment = _comment;
-			Visible = _visible;
 		}
 	}
 
