@@ -50,12 +50,10 @@ namespace de.welvavia.config_net
 
     public class CLanguage
     {
-        public string Code = string.Empty;
         public string Name = string.Empty;
 
         public CLanguage(string _code, string _name)
         {
-            Code = _code;
             Name = _name;
         }
 

@@ -74,7 +74,6 @@ namespace valbefen
         private CText myAction;
 
         private CPopupUhrEdit myMaster;
-        private CUhrItem myUhrItem;
         private CUhrEventData myEventData;
 
         /// <summary>
@@ -201,7 +200,6 @@ namespace valbefen
             try
             {
                 this.myMaster = _master;
-                this.myUhrItem = _uhrItem;
                 this.myEventData = _eventData;
 
                 this.calcView();
@@ -226,7 +224,6 @@ namespace valbefen
             try
             {
                 this.myMaster = null;
-                this.myUhrItem = null;
                 this.myEventData = null;
                 this.Visibility = System.Windows.Visibility.Hidden;
                 if (this.displayCanvas != null && this.displayCanvas.Children.Contains(this))

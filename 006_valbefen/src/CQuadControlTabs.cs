@@ -42,7 +42,6 @@ namespace valbefen
     /// </summary>
     class CQuadControlTabs : Canvas
     {
-        private CQuadControl myControl;
         private CQuadControlTabsData myData;
         private List<CButton> myTabs = new List<CButton>();
         private CQuadControl.DelegateOnClickTab myOnClickTab;
@@ -50,7 +49,6 @@ namespace valbefen
 
         public CQuadControlTabs(CQuadControl _control, CQuadControlTabsData _data)
         {
-            myControl = _control;
             myData = _data;
             try
             {
