@@ -59,11 +59,6 @@ namespace VisualHint.SmartPropertyGrid
 					ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw, true);
 				TabStop = true;
 			}
-
-			protected override bool IsInputKey(Keys keyData)
-			{
-				return keyData == Keys.Left || keyData == Keys.Right || base.IsInputKey(keyData);
-			}
 		}
 
 		public PropertyGrid()
