@@ -43,9 +43,11 @@ namespace Quadconverter
             // 
             // Form1
             // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(624, 441);
             this.Controls.Add(this.myLog);
             this.Name = "Form1";
-            this.Size = new System.Drawing.Size(640, 480);
             this.Text = "Quadconverter";
             this.Shown += new System.EventHandler(this.Form1_Shown);
             this.ResumeLayout(false);

@@ -20,7 +20,7 @@ namespace hs_config_quad_service
 		/// <summary>
 		/// Id of the object's grid row.
 		/// </summary>
-		public const int FieldKo = 100;
+		public const int FieldKo = 1001;
 
 		private CPluginLink myKo = new CPluginLink(EExportedItemType.AnyOBject, 0, string.Empty);
 

@@ -21,22 +21,28 @@ namespace Tests.Editor
     {
         string myDir;
 
-        FDock Open(string _transferLog = null)
+        static void Copy(string _from, string _to)
         {
-            myDir = Path.Combine(Path.GetTempPath(), "ed_" + Guid.NewGuid().ToString("N"));
-            foreach (string f in Directory.GetFiles(Path.Combine(ConverterTests.Repo, "stubs", "sample", "editor"), "*", SearchOption.AllDirectories))
+            foreach (string f in Directory.GetFiles(_from, "*", SearchOption.AllDirectories))
             {
-                string to = myDir + f.Substring(Path.Combine(ConverterTests.Repo, "stubs", "sample", "editor").Length);
+                string to = _to + f.Substring(_from.Length);
                 Directory.CreateDirectory(Path.GetDirectoryName(to));
                 File.Copy(f, to);
             }
+        }
+
+        /// <summary>Opens a copy of the sample with the installed content of _quad (default stubs/quad).</summary>
+        FDock Open(string _transferLog = null, string _quad = null)
+        {
+            myDir = Path.Combine(Path.GetTempPath(), "ed_" + Guid.NewGuid().ToString("N"));
+            Copy(Path.Combine(ConverterTests.Repo, "stubs", "sample", "editor"), myDir);
             if (_transferLog != null)
             {
                 Directory.CreateDirectory(Path.Combine(myDir, "home", "quadconfig", "transfer"));
                 File.WriteAllText(Path.Combine(myDir, "home", "quadconfig", "transfer", "transfer.log"), _transferLog);
             }
             string exe = AppDomain.CurrentDomain.BaseDirectory;
-            string quad = Path.Combine(ConverterTests.Repo, "stubs", "quad");
+            string quad = _quad ?? Path.Combine(ConverterTests.Repo, "stubs", "quad");
             CConfig.SettingsPath = myDir;
             CLog.Error.Init(Path.Combine(myDir, "error.log"));
             CConfig.readConfigData(Path.Combine(myDir, "config.xml"));
@@ -156,7 +162,10 @@ namespace Tests.Editor
         [Fact]
         public void SampleOpensWithObjectsInViewsAndPanels()
         {
-            FDock form = Open();
+            string quad = Path.Combine(Path.GetTempPath(), "quad_" + Guid.NewGuid().ToString("N"));
+            Copy(Path.Combine(ConverterTests.Repo, "stubs", "quad"), quad);
+            File.Delete(Path.Combine(quad, "plugins", "data", "quadservice", "plugin_config.dll"));
+            FDock form = Open(null, quad);
             try
             {
                 Assert.Equal(string.Format(CQCSystem.APP_TITLE, "home.hs3"), form.Text);
@@ -169,8 +178,8 @@ namespace Tests.Editor
                 Assert.Equal("Wohnzimmer", folder.Nodes[0].Text);
                 foreach (DockContent panel in new DockContent[] { Panel<FDockTree>(form), Panel<FDockGrid>(form), Panel<FDockSub>(form), Panel<FDockMsg>(form), Panel<FDockPreview>(form) })
                     Assert.True(panel.Visible, panel.Name);
-                // the service plug-in's config class is installed (stubs/QuadServiceConfig)
-                Assert.DoesNotContain(Find<ListView>(Panel<FDockMsg>(form)).Items.Cast<ListViewItem>(), i => i.Text.Contains("plugin_config.dll"));
+                // logged while the project loaded, before the message panel existed: the service package lacks its config class
+                Assert.Contains(Find<ListView>(Panel<FDockMsg>(form)).Items.Cast<ListViewItem>(), i => i.Text.Contains("plugin_config.dll"));
             }
             finally
             {
@@ -383,7 +392,7 @@ namespace Tests.Editor
             string xml;
             try
             {
-                CMyGrid grid = Row(form, Node(View(form, CQuadPlugin.DataType).Nodes, "Service"), 100);
+                CMyGrid grid = Row(form, Node(View(form, CQuadPlugin.DataType).Nodes, "Service"), 1001);
                 PickObject("Wohnzimmer");
                 Find<Button>(grid, true).PerformClick();
                 xml = Save(form);
