@@ -72,11 +72,17 @@ namespace Tests.Converter
             Assert.Contains("<state>0</state>", Read(home, @"quadconfig\transfer\transfer.log"));
             string project = Read(home, @"hsupload\quad\client\client_project.xml");
             Assert.Contains("room=\"2\"", project);
-            Assert.Contains("<device id=\"10\" txt=\"Ceiling light\" template=\"switch\">", project);
+            Assert.Contains("<device id=\"10\" txt=\"Ceiling light\" template=\"switch\" uhr=\"1000000001\">", project);
+            Assert.Contains("<uhr id=\"1000000001\" key=\"1000000001\" />", project);
             Assert.Contains("<connect slot=\"sw\" tag=\"100\" />", project);
             Assert.Contains("id=\"30\" class=\"quadservice\" title=\"Service\"", Read(home, @"hsupload\quad\client\quad_plugin.xml"));
             Assert.Contains("100|5001", Read(home, @"hsupload\quad\system\trans_ko.txt"));
             Assert.Contains("\"admin\"", Read(home, @"hsupload\quad\system\user_stamm.txt"));
+            string timer = Read(home, @"quadconfig\transfer\timer.txt");
+            Assert.Contains("8115|1000000001|1000000001|0", timer);
+            Assert.Contains("8116|1000000001|1|\"On\"", timer);
+            Assert.Contains("8116|1000000001|2|\"Off\"", timer);
+            Assert.Contains("8117|1000000001|2|1|1|5001|0", timer);
         }
 
         [Theory]

@@ -252,6 +252,25 @@ namespace Tests.Editor
         }
 
         [Fact]
+        public void UseTimerOfADeviceWithTimerIdIsSaved()
+        {
+            FDock form = Open();
+            try
+            {
+                TreeNode light = Node(View(form, CQuadDevice.DataType).Nodes, "Ceiling light");
+                CMyGrid grid = Row(form, light, 12);
+                Assert.NotNull(grid.FindProperty(12));
+                typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Find<Panel>(grid), new object[] { new KeyEventArgs(Keys.Space) });
+                Assert.True((light.Tag as CQuadDevice).UseTimer);
+                Assert.Contains("usetimer=\"True\" timerid=\"1000000001\"", Save(form));
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void GroupSelectorSetsUserGroupMask()
         {
             FDock form = Open();
