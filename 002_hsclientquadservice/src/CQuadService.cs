@@ -57,7 +57,7 @@ namespace hs_client_quad_service
         {
             // Only broadcasts addressed to "1-100" are taken. The sent text replaces the whole
             // displayed text, with no "EIS14: " prefix.
-            if (_msg == "1-100")
+            if (_msg == "1-100" && myValue != null)
             {
                 myValue._text = _value;
             }
@@ -98,7 +98,7 @@ namespace hs_client_quad_service
                 switch (lXmlReader.Name)
                 {
                     case "btn":
-                        // ignore, not used in this plugin
+                        myBtnData = new CButtonData(lXmlReader);
                         break;
                     case "value":
                         // The data constructors read from the reader while it is positioned on
@@ -288,8 +288,9 @@ namespace hs_client_quad_service
             {
                 try
                 {
-                    // myValue is null before show and after clear, so changes in that time are
-                    // dropped.
+                    myKOValue = (int)_numValue;
+                    // myValue is null before show and after clear, so text changes in that time
+                    // are not shown.
                     if (myValue != null) myValue._text = "EIS14: " + _textValue;
                 }
                 catch
