@@ -161,7 +161,7 @@ namespace de.welvavia.config_net
 			_IsMulti = true;
             // _col is formatted before the null check below, so a null collection gives an empty
             // caption instead of failing here.
-            Text = string.Format(CTranslate.Lng.Translate("#mainform.property2"), _col.ToString());
+            Text = string.Format(CTranslate.Lng.Translate("#mainform.property2"), Convert.ToString(_col));
             TabText = Text;
 			if (_col != null && _col.Count > 0)
 			{
