@@ -573,6 +573,8 @@ namespace de.welvavia.config_net
                     t.Tag = newitem;
                     ShowSelectedItem();
                 }
+                else
+                    _ParentObject.RemoveChild(newitem);
             }
             finally
             {
