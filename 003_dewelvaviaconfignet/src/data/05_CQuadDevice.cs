@@ -292,7 +292,7 @@ namespace de.welvavia.config_net.data
         {
             for (int i = 0; i < _Slots.Count; i++)
             {
-				_Slots[i].Link.Resolve();
+				if (_Slots[i].Link != null) _Slots[i].Link.Resolve();
                     
             }
         }
@@ -324,12 +324,12 @@ namespace de.welvavia.config_net.data
                 }
             }
             base.Free(_followLinks);
-            // Slot links are released after the base free, for each non-null slot.
+            // Slot links are released after the base free, for each non-null slot with a link.
             if (_Slots != null && _Slots.Count > 0)
             {
                 for (int i = 0; i < _Slots.Count; i++)
                 {
-                    if (_Slots[i] != null)
+                    if (_Slots[i] != null && _Slots[i].Link != null)
                     {
                         _Slots[i].Link.Free();
                     }
