@@ -237,9 +237,9 @@ namespace de.welvavia.config_net.data {
 
     //--------------------------------------------------------------------------
     public override Object Drop( CMetaObject _obj, DropDestination _dest, int _fieldID ) {
-      if ( _dest == DropDestination.Tree && _obj is CQuadDevice ) {
-        // A device dropped on the tree is wrapped in a new function device that points at it and
-        // is appended as the last child.
+      if ( ( _dest == DropDestination.Tree || _dest == DropDestination.SubElements ) && _obj is CQuadDevice ) {
+        // A device dropped on the tree or the sub-element list is wrapped in a new function device
+        // that points at it and is appended as the last child.
         CQuadFunctionDevice qfd = (CQuadFunctionDevice)_Project.CreateItem( CQuadFunctionDevice.DataType, true );
         qfd.AfterInit( null );
         qfd.Device.Resolve( _obj );
