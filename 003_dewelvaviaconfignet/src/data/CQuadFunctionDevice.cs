@@ -480,6 +480,13 @@ namespace de.welvavia.config_net.data
                     return true;
                 }
             }
+            else if (_dest == DropDestination.Grid && _fieldID >= (int)QuadFunctionDeviceGridID.Link)
+            {
+                if (_obj != null && this.Device.Destination != null)
+                {
+                    return this.Device.Destination.Drop(_obj, _dest, _fieldID);
+                }
+            }
             else if (_dest == DropDestination.Tree)
             {
                 if (_obj is CQuadDevice)
