@@ -286,7 +286,7 @@ namespace de.welvavia.config_net.data
         public void RefreshPlugin(CQuadPluginTemplate _plugTpl) {
             // Binds a template that appears after loading. It only fills an empty binding and
             // never replaces an existing one.
-            if (_GUID != null && _GUID.Length > 0 && this._Plugin == null && _plugTpl != null && _plugTpl.External.InternalID.CompareTo(this._GUID) == 0) {
+            if (_GUID != null && _GUID.Length > 0 && this._Plugin == null && _plugTpl != null && _plugTpl.External != null && _plugTpl.External.InternalID.CompareTo(this._GUID) == 0) {
                 this._Plugin = _plugTpl;
             }
         }
@@ -787,6 +787,7 @@ namespace de.welvavia.config_net.data
                         }
                     } catch (Exception _e) {
                         CLog.Error.Log("#error.plugin.opendata", _e);
+                        _arr = null;
                     }
 
                     // Daten nur einlesen wenn das Object vorhanden ist.
