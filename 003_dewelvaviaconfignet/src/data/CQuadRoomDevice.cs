@@ -460,8 +460,13 @@ namespace de.welvavia.config_net.data
                 // happens before the tree nodes are rebuilt so both stay in the same order.
                 if (Parent is CQuadRoom)
                 {
+                    int index = Node.Index;
+                    if (instance.Node != null && instance.Node.Parent == Node.Parent && instance.Node.Index < index)
+                    {
+                        index--;
+                    }
                     instance.Parent.RemoveChild(instance);
-                    Parent.InsertChild(instance, Node.Index);
+                    Parent.InsertChild(instance, index);
 
                     if (Node.TreeView != null && Node.Parent != null) // tree update
                     {
