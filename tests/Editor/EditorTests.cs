@@ -364,6 +364,24 @@ namespace Tests.Editor
         }
 
         /// <summary>
+        /// A link cleared with Delete changes the project, so closing the editor saves it.
+        /// </summary>
+        [Fact]
+        public void LinkClearedWithDeleteIsSavedOnClosing()
+        {
+            FDock form = Open();
+            try
+            {
+                Key(Row(form, Node(View(form, CQuadMenu.DataType).Nodes, "Rooms"), 41), Keys.Delete);
+            }
+            finally
+            {
+                form.Close();
+            }
+            Assert.Contains("room=\"0\"", File.ReadAllText(Path.Combine(myDir, "home", "quadconfig", "project.xml")));
+        }
+
+        /// <summary>
         /// The converter's transfer.log of the sample with a broken rule (a user group outside
         /// 1..60) and no menu: its fatal and warning messages, translated, filtered and selected.
         /// </summary>

@@ -1221,7 +1221,14 @@ namespace de.welvavia.config_net.ui.grid
 							CObjectLink link = pvValue as CObjectLink;
 							// Returning true swallows Delete so the grid does not also handle it.
 							// Only a CObjectLink is cleared this way.
+							if (pv.TargetInstance is CMetaObject)
+								(pv.TargetInstance as CMetaObject).BeforeLinkChanged(this.SelectedPropertyEnumerator.Property.Id);
 							link.Clear();
+							if (pv.TargetInstance is CMetaObject)
+								(pv.TargetInstance as CMetaObject).AfterLinkChanged(this.SelectedPropertyEnumerator.Property.Id, null);
+							pv.SetValue(pvValue);
+							this.OnPropertyChanged(new VisualHint.SmartPropertyGrid.PropertyChangedEventArgs(this.SelectedPropertyEnumerator));
+							this.RefreshInPlaceCtrl();
 							return true;
 						}
 					}
