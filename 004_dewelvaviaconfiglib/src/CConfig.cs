@@ -63,8 +63,7 @@ namespace de.welvavia.config_lib {
         /// </summary>
         public static void SaveConfigData() {
         	
-            // DefaultProject, ExpVersion and SystemStartNode are not written, so a "project"
-            // element read earlier is lost on the next save.
+            // ExpVersion and SystemStartNode are not written.
             if(_XmlFile == null || _XmlFile.Length == 0) return;
             
             // Create truncates the existing file at once, so a failure while writing leaves a
@@ -77,6 +76,10 @@ namespace de.welvavia.config_lib {
 				xml.WriteStartElement("language"); //LANGUAGE ##########
 					xml.WriteAttributeString("key", LanguageCode);
 					xml.WriteAttributeString("default", DefaultCode);
+				xml.WriteEndElement();
+
+				xml.WriteStartElement("project"); //PROJECT ##########
+					xml.WriteAttributeString("default", DefaultProject);
 				xml.WriteEndElement();
 
 				xml.WriteStartElement("sub_splitter"); //SUB_SPLITTER ##########

@@ -144,11 +144,13 @@ namespace Tests.ConfigLib
             CConfig.AskBeforeDelete = false;
             CConfig.TreeSearchPos = 7;
             CConfig.Profile2 = "p";
+            CConfig.DefaultProject = "home";
             CConfig.SaveConfigData();
             CConfig.LanguageCode = "de";
             CConfig.AskBeforeDelete = true;
             CConfig.TreeSearchPos = 2;
             CConfig.Profile2 = "";
+            CConfig.DefaultProject = "";
 
             CConfig.readConfigData(file);
 
@@ -156,6 +158,7 @@ namespace Tests.ConfigLib
             Assert.False(CConfig.AskBeforeDelete);
             Assert.Equal(7, CConfig.TreeSearchPos);
             Assert.Equal("p", CConfig.Profile2);
+            Assert.Equal("home", CConfig.DefaultProject);
             CConfig.LanguageCode = "de";
             CConfig.AskBeforeDelete = true;
         }
