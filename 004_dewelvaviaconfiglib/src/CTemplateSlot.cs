@@ -30,9 +30,8 @@ namespace de.welvavia.config_lib {
 			set { this._SlotType = value; }
 		}
 		public string SlotTypeString {
-            // Throws when SlotType was set to null, which happens when a slot has no type
-            // attribute.
-            get { return CTranslate.Lng.Translate("#qtpl.slot_" + this._SlotType.ToLower()); }
+            // SlotType is null when a slot has no type attribute; it is then read as empty.
+            get { return CTranslate.Lng.Translate("#qtpl.slot_" + (this._SlotType ?? string.Empty).ToLower()); }
 		}
 	}
 }
