@@ -237,7 +237,7 @@ namespace hs_client_framework
 					if (myHeight != value) {
 						myHeight = value;
 						if (icoCanvas != null) {
-							if (myHeight != icoCanvas.Height) {
+							if (myHeight != icoCanvas.Height || myWidth != icoCanvas.Width) {
 								// Both axes are rescaled from the icon's own size; a 20-wide icon
 								// in a 40-wide control gets ScaleX 2.
 								double scaleWidth = myWidth / icoCanvas.Width;
@@ -246,9 +246,11 @@ namespace hs_client_framework
 								transform.ScaleX = scaleWidth;
 								transform.ScaleY = scaleHeight;
 								icoCanvas.RenderTransform = transform;
-								Height = myHeight;
+							} else {
+								icoCanvas.RenderTransform = null;
 							}
 						}
+						Height = myHeight;
 					}
 				}
 				catch (Exception err)
@@ -285,16 +287,18 @@ namespace hs_client_framework
 					if (myWidth != value) {
 						myWidth = value;
 						if (icoCanvas != null) {
-							if (myWidth != icoCanvas.Width) {
+							if (myWidth != icoCanvas.Width || myHeight != icoCanvas.Height) {
 								double scaleWidth = myWidth / icoCanvas.Width;
 								double scaleHeight = myHeight / icoCanvas.Height;
 								ScaleTransform transform = new ScaleTransform ();
 								transform.ScaleX = scaleWidth;
 								transform.ScaleY = scaleHeight;
 								icoCanvas.RenderTransform = transform;
-								Width = myWidth;
+							} else {
+								icoCanvas.RenderTransform = null;
 							}
 						}
+						Width = myWidth;
 					}
 				}
 				catch (Exception err)
