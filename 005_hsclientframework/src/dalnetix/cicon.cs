@@ -181,13 +181,13 @@ namespace hs_client_framework
                 double width = myWidth;
                 double height = myHeight;
 
-                double fWidth = 0;
-                double fHeight = 0;
+                double fWidth = 1.0;
+                double fHeight = 1.0;
 
                 if( scaleWidth > 0.0 && scaleHeight > 0.0 )
                 {
-                    // Factors start at the inverse of the screen scale and are zero when no scale
-                    // was set, so a scale mode without a screen scale leaves the factors at zero.
+                    // Factors start at the inverse of the screen scale and are one when no scale
+                    // was set, so a scale mode without a screen scale still fits the image.
                     fWidth = 1.0 / scaleWidth;
                     fHeight = 1.0 / scaleHeight;
 
