@@ -307,6 +307,8 @@ namespace hs_client_framework
             /// </summary>
             public void clear()
             {
+                foreach (CAlphaPopupField field in fieldList)
+                    field.clear();
                 fieldList.Clear();
                 fieldList = null;
                 myOnChange = null;
