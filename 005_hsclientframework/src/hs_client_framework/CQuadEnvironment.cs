@@ -432,7 +432,7 @@ namespace hs_client_framework
         public void forgroundChanged(bool _isFront)
         {
             isFront = _isFront;
-            foreach(DelegateOnForegroundChanged fcb in foregroundChangeList)
+            foreach(DelegateOnForegroundChanged fcb in foregroundChangeList.ToArray())
             {
                 try
                 {
