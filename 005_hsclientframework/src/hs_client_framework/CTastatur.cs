@@ -92,10 +92,19 @@ namespace hs_client_framework
             {
                 if (_xml.IsEmptyElement == false)
                 {
-                    // This loop never stops at its own end tag and reads to the end of the reader.
+                    // Reads up to this element's own end tag, so the caller's reader carries on
+                    // after the layout.
+                    string myNodeName = _xml.Name;
                     while (_xml.Read())
                     {
-                        if (_xml.NodeType == XmlNodeType.Element)
+                        if (_xml.NodeType == XmlNodeType.EndElement)
+                        {
+                            if (_xml.Name == myNodeName)
+                            {
+                                break;
+                            }
+                        }
+                        else if (_xml.NodeType == XmlNodeType.Element)
                         {
                             switch (_xml.Name)
                             {
@@ -509,7 +518,7 @@ namespace hs_client_framework
                     {
                         // aktPage is set by setLayoutPage, called from show; before that it is
                         // null here.
-                        string inputText = aktPage.getText(_id);
+                        string inputText = aktPage != null ? aktPage.getText(_id) : "";
                         if (inputText != null && inputText.Length > 0)
                         {
                             myFocus.onKeyboardChar(inputText);
