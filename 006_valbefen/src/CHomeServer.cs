@@ -366,7 +366,7 @@ namespace valbefen
                     byte[] data;
                     lock (tcpClientStream)
                     {
-                        data = System.Text.Encoding.ASCII.GetBytes(_msg + '\0');
+                        data = System.Text.Encoding.GetEncoding("windows-1252").GetBytes(_msg + '\0');
                         tcpClientStream.Write(data, 0, data.Length);
                     }
                 }
@@ -475,8 +475,8 @@ namespace valbefen
 
                     recvString.Remove(0, 1);
                 }
+                // An unterminated rest stays for the next read, which completes it.
                 CLog.logInfo("TCP-EMPFANG : " + recvString.ToString());
-                recvString.Length = 0;
             }
             catch (Exception _e)
             {
