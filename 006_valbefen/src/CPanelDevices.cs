@@ -383,7 +383,10 @@ namespace valbefen
                 // The length is read again on each refresh because the group's item count can
                 // change while the panel is showing.
                 myDeviceListLen = myDeviceGroup._count;
-                scrollBar.calcSize(rowList.Count, myDeviceListLen);
+                if (scrollBar != null)
+                {
+                    scrollBar.calcSize(rowList.Count, myDeviceListLen);
+                }
 
                 scrollTo();
             }
@@ -396,7 +399,10 @@ namespace valbefen
         public void refreshLine(int _pos)
         {
             myDeviceListLen = myDeviceGroup._count;
-            scrollBar.calcSize(rowList.Count, myDeviceListLen);
+            if (scrollBar != null)
+            {
+                scrollBar.calcSize(rowList.Count, myDeviceListLen);
+            }
             if (_pos < deviceTopPos)
             {
                 // Scrolling back puts _pos on the bottom row. For example, _pos 3 with 5 rows
