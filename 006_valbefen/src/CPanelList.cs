@@ -184,7 +184,7 @@ namespace valbefen
                     Children.Add(scrollBar);
                     scrollBar.run();
                     // The scroll bar is sized from the counts as they stand here. Data set later
-                    // by doShow does not resize it; only its position is updated.
+                    // by doShow resizes it again.
                     scrollBar.calcSize(rowList.Count, dataItemList.Count);
                 }
                 listTopPos = 0;
@@ -223,6 +223,10 @@ namespace valbefen
             {
                 myOnLineClick = _onLineClick;
                 dataItemList = _listDataGroup._list;
+                if (scrollBar != null)
+                {
+                    scrollBar.calcSize(rowList.Count, dataItemList.Count);
+                }
                 if (_goTop)
                 {
                     listTopPos = 0;
