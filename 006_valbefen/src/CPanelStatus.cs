@@ -8,7 +8,7 @@ using hs_client_framework;
 namespace valbefen {
   /// <summary>
   /// Status header bar as one shared instance. Call onDesignData, then onProjectData, then run; the
-  /// setters that reach txtTitel or txtTempOut directly assume run has created them.
+  /// setters that reach txtTitel directly assume run has created it.
   /// </summary>
   public class CPanelStatus : Canvas {
     #region singleton
@@ -319,7 +319,8 @@ namespace valbefen {
     public void setPrognose(string _text) {
       // Replaces the outdoor temperature text; the next tag change writes the number over it
       // again.
-      txtTempOut._text = _text;
+      if (txtTempOut != null)
+        txtTempOut._text = _text;
     }
 
     public void setEditFavorites() {
