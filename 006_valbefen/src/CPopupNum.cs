@@ -134,7 +134,7 @@ namespace valbefen  //clientAppDesign
                     aktSign = "";
                     // The display holds only the magnitude. The sign is kept separately in aktSign
                     // so the digit limits do not count it.
-                    aktAnzeige = Math.Round(_value, popupNumData.myPrec).ToString();
+                    aktAnzeige = Math.Round(_value, popupNumData.myPrec).ToString(CMain._item.cultureInfoGerman.NumberFormat);
                     if (aktAnzeige.StartsWith("-"))
                     {
                         aktSign = "- ";
@@ -315,7 +315,7 @@ namespace valbefen  //clientAppDesign
         }
         /// <summary>
         /// The OK key is shown in its secondary state while the value is outside [myMin, myMax].
-        /// Parsing uses the German format while the input uses the current culture's separator.
+        /// Parsing uses the German format, as does the separator used in the input.
         /// </summary>
         private void displayValue()
         {
@@ -470,9 +470,9 @@ namespace valbefen  //clientAppDesign
                         myOkClick = click;
                     }
                 }
-                // The decimal separator comes from the current culture and is used both to build
-                // and to split the input.
-                decSep = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator.ToCharArray();
+                // The decimal separator comes from the German format used for parsing and is used
+                // both to build and to split the input.
+                decSep = CMain._item.cultureInfoGerman.NumberFormat.NumberDecimalSeparator.ToCharArray();
             }
             catch (Exception e)
             {
