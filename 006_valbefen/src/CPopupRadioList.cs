@@ -243,13 +243,12 @@ namespace valbefen
                 myOnFinish = _onFinish;
 
                 myTitle._text = _title;
-                // Opens on the page that holds the selection, assuming 4 lines per page. For
-                // example, selection 6 gives (6-1)/4=1 and topLine 4. This is independent of the
-                // number of click_line areas.
-                if (mySelectedLine > 0)
+                // Opens on the page that holds the selection, with one line per click_line area.
+                // For example, with 4 areas selection 6 gives (6-1)/4=1 and topLine 4.
+                if (mySelectedLine > 0 && clickLineList.Count > 0)
                 {
-                    int _p = (mySelectedLine - 1) / 4;
-                    topLine = _p * 4;
+                    int _p = (mySelectedLine - 1) / clickLineList.Count;
+                    topLine = _p * clickLineList.Count;
                 }
                 else
                 {
