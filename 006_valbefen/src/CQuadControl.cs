@@ -146,7 +146,7 @@ namespace valbefen
         public void onClickLeft()
         {
             //--scroll left possible ?
-            if (this.myControlLeft > 0)
+            if (this.myTabs != null && this.myControlLeft > 0)
             {
                 this.myControlLeft--;
                 this.myTabs.drawTabs(myControlLeft, this.myControlPos, myContentList);
@@ -160,7 +160,7 @@ namespace valbefen
         public void onClickRight()
         {
             //--scroll right possible ?
-            if (this.myControlLeft + this.myTabs.Length < this.myContentList.Count)
+            if (this.myTabs != null && this.myControlLeft + this.myTabs.Length < this.myContentList.Count)
             {
                 this.myControlLeft++;
                 this.myTabs.drawTabs(this.myControlLeft, this.myControlPos, myContentList);
@@ -208,11 +208,12 @@ namespace valbefen
                     this.myControlLeft = leftNew;
                     this.myControlPos = ix;
 
-                    this.myTabs.drawTabs(myControlLeft, this.myControlPos, this.myContentList);
+                    if (this.myTabs != null)
+                        this.myTabs.drawTabs(myControlLeft, this.myControlPos, this.myContentList);
                     this.myPanelQuad.showContent(this.myControlPos, _pos);
 
                     this.myBtnLeft._active = this.myControlLeft > 0;
-                    this.myBtnRight._active = this.myControlLeft + this.myTabs.Length < this.myContentList.Count;
+                    this.myBtnRight._active = this.myTabs != null && this.myControlLeft + this.myTabs.Length < this.myContentList.Count;
 
                     break;
                 }
@@ -230,8 +231,7 @@ namespace valbefen
                 //--only create tabs if there they are defined oder neccessary
                 if (myControlData.myTabsData != null)
                 {
-                    // myTabs is used below without a null check, so a layout without tabs ends in
-                    // the catch, and the buttons are then left unset.
+                    // myTabs stays null for a layout without tabs, so its uses below check for it.
                     this.myTabs = new CQuadControlTabs(this, myControlData.myTabsData);
 
                     this.Children.Add(this.myTabs);
@@ -242,10 +242,10 @@ namespace valbefen
                 this.myBtnLeft._active = false;
                 // Right scroll is on only when there are more content items than visible tab
                 // slots.
-                this.myBtnRight._active = this.myContentList.Count > this.myTabs.Length;
+                this.myBtnRight._active = this.myTabs != null && this.myContentList.Count > this.myTabs.Length;
 
                 //-draw tabs
-                if (this.myContentList.Count > 0)
+                if (this.myTabs != null && this.myContentList.Count > 0)
                 {
                     //--initial draw
                     this.myTabs.drawTabs(myControlLeft, myControlPos, myContentList);
