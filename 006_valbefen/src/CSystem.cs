@@ -279,14 +279,14 @@ namespace valbefen
 
         /// <summary>
         /// Quads are pushed back so the cover icon sits above them for cleanDuration seconds; for
-        /// example 30 gives a 30000 ms one-shot timer. A second start before the timer fires
-        /// replaces icoCleanScreen and cleanScreenTimer without clearing the earlier ones.
+        /// example 30 gives a 30000 ms one-shot timer. A second start while the cover is still
+        /// shown is ignored.
         /// </summary>
         private void startCleanScreen()
             {
             try
                 {
-                if ((iconCleanScreenName != null) && (CConfig.cleanDuration > 0))
+                if ((iconCleanScreenName != null) && (CConfig.cleanDuration > 0) && (icoCleanScreen == null))
                     {
                     CQuads.bringToBack();
                     icoCleanScreen = CIconVector.create(iconCleanScreenName, CMain._item._baseWidth, CMain._item._baseHeight, CMain._item.clientCanvas);
