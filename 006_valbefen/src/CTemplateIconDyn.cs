@@ -208,6 +208,10 @@ namespace valbefen
         /// </summary>
         public override void onDown(object _data, int _sector)
         {
+            if (_data == null)
+            {
+                return;
+            }
             if (this.myState == 1 || this.myState == _sector)
             {
                 ((CIconVector)_data).Visibility = Visibility.Visible;
@@ -225,7 +229,7 @@ namespace valbefen
 
         public override void onUp(object _data)
         {
-            if (this.myState > 0)
+            if (this.myState > 0 && _data != null)
             {
                 ((CIconVector)_data).Visibility = Visibility.Collapsed;
             }
