@@ -402,19 +402,18 @@ namespace valbefen
                 {
                     string myTemp = _deviceItem.getSlotValueText(_valueSlot);
 
-                    // Re-encodes the slot text from the configured encoding into UTF-8 bytes and
-                    // decodes it again. An unknown encoding name is logged and the text is used as
-                    // it is.
+                    // Takes the bytes of the slot text as the server sent them, which CHomeServer
+                    // read as windows-1252, and decodes them in the configured encoding. An unknown
+                    // encoding name is logged and the text is used as it is.
                     if ((myEncoding != null) && (myTemp != null))
                     {
                         try
                         {
                             Encoding my850 = Encoding.GetEncoding(myEncoding);
-                            Encoding my1252 = Encoding.UTF8;
+                            Encoding my1252 = Encoding.GetEncoding("windows-1252");
 
-                            byte[] my850Bytes = my850.GetBytes(myTemp);
-                            my850Bytes = Encoding.Convert(my850, my1252, my850Bytes);
-                            myTemp = my1252.GetString(my850Bytes);
+                            byte[] my850Bytes = my1252.GetBytes(myTemp);
+                            myTemp = my850.GetString(my850Bytes);
                         }
                         catch (Exception ex)
                         {
