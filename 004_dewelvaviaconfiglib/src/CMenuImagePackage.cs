@@ -30,8 +30,7 @@ namespace de.welvavia.config_lib {
                 List<CFileCopyItem> copyList = new List<CFileCopyItem>();
 
                 List<string> clientDirs = new List<string>();
-                // GetDirectories returns full paths, so the later Combine with ClientPath keeps
-                // iDir unchanged.
+                // GetDirectories returns paths that already start with ClientPath.
                 string[] clientDirList = Directory.GetDirectories(CConfig.ClientPath, "design_*");
                 foreach(string iDir in clientDirList) {
                 	clientDirs.Add(iDir);
@@ -49,7 +48,7 @@ namespace de.welvavia.config_lib {
 	                	// from xaml to all icon.zips
 	                	string fii = Path.GetFileName(x);
                         foreach(string iDir in clientDirs) {
-                             string zipFile = Path.Combine(Path.Combine(CConfig.ClientPath, iDir), "icons.zip");
+                             string zipFile = Path.Combine(iDir, "icons.zip");
                              if(!copyDict.ContainsKey(zipFile)) copyDict.Add(zipFile, new List<string>());
                              copyDict[zipFile].Add(x);
                         }

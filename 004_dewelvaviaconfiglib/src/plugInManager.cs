@@ -93,14 +93,14 @@ namespace de.welvavia.config_lib {
             this._Items.Clear();
             if(Directory.Exists(_dataPath)) {
             	
-                // GetDirectories returns full paths, so Combine yields the same path again and the
-                // "." and ".." checks never match.
+                // GetDirectories returns paths that already start with _dataPath, so the "." and
+                // ".." checks never match.
                 string[] dirs = Directory.GetDirectories(_dataPath);
                 
                 for(int i=0 ; i<dirs.Length ; i++) {
                     if(dirs[i].CompareTo(".") == 0) continue;
                     if(dirs[i].CompareTo("..") == 0) continue;
-                    string dir = Path.Combine(_dataPath, dirs[i]);
+                    string dir = dirs[i];
                     DirectoryInfo di = new DirectoryInfo(dir);
                     
                     CBasePlugIn bpi = null;

@@ -113,7 +113,7 @@ namespace Quadconverter
                     if (directories[i].CompareTo(".") == 0 || directories[i].CompareTo("..") == 0)
                         continue;
 
-                    string p = Path.Combine(_dataPath, directories[i]);
+                    string p = directories[i];
                     DirectoryInfo info = new DirectoryInfo(p);
 
                     CTemplate newTemplate = new CTemplate();
@@ -175,7 +175,7 @@ namespace Quadconverter
                     if (directories[i].CompareTo(".") == 0 || directories[i].CompareTo("..") == 0)
                         continue;
 
-                    string p = Path.Combine(_dataPath, directories[i]);
+                    string p = directories[i];
                     DirectoryInfo info = new DirectoryInfo(p);
 
                     CPlugin newPlugin = new CPlugin();
