@@ -592,7 +592,7 @@ namespace Quadconverter.OutputFiles
                     foreach (CFunctionDevice fd in function.functiondevices)
                     {
                         // Function devices without a device are skipped here. The non-room branch
-                        // below dereferences fd.device without such a check.
+                        // below skips them as well.
                         if (fd.device != null)
                         {
                             fdtd[fd] = fd.device;
@@ -676,6 +676,8 @@ namespace Quadconverter.OutputFiles
                 {
                     foreach (CFunctionDevice fd in function.functiondevices)
                     {
+                        if (fd.device == null)
+                            continue;
                         xOut.WriteStartElement("device");
                         xOut.WriteAttributeString("id", fd.device.id.ToString());
                         xOut.WriteAttributeString("text", fd.caption);
