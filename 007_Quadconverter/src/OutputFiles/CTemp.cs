@@ -70,7 +70,7 @@ namespace Quadconverter.OutputFiles
                         }
                     }
                 }
-                else if(!(timercnt < TIMER_MAX))
+                else if(device.has_timer && !(timercnt < TIMER_MAX))
                 {
                     // Logged once for every timer device beyond the limit, so the log holds one
                     // entry per extra device.
