@@ -177,24 +177,24 @@ namespace valbefen
                 baseCanvas = new Canvas();
                 baseCanvas.Width = myWidth;
                 baseCanvas.Height = myHeight;
-                baseCanvas.SetValue(Canvas.TopProperty, double.Parse(myTop.ToString()));
-                baseCanvas.SetValue(Canvas.LeftProperty, double.Parse(myLeft.ToString()));
+                baseCanvas.SetValue(Canvas.TopProperty, (double)myTop);
+                baseCanvas.SetValue(Canvas.LeftProperty, (double)myLeft);
                 bgIcon = CIconVector.create(myBgIcon, myWidth, myHeight, baseCanvas);
 
                 myTitle = CText.create(titleData, baseCanvas);
-                clickOk = CPopupClickArea.create(this, clickOkData, baseCanvas, 1);
-                clickEsc = CPopupClickArea.create(this, clickEscData, baseCanvas, 2);
+                clickOk = CPopupClickArea.create(this, clickOkData, baseCanvas, CPopupClickArea.except_ok);
+                clickEsc = CPopupClickArea.create(this, clickEscData, baseCanvas, CPopupClickArea.except_esc);
                 for (int i = 0; i <= 9; i++)
                 {
                     if (clickDigitData[i] != null)
                     {
                         // Digit areas report key codes from 10 upward, so that onKeyDown can turn
                         // them back into 0 to 9.
-                        clickDigit[i] = CPopupClickArea.create(this, clickDigitData[i], baseCanvas, 10+i);
+                        clickDigit[i] = CPopupClickArea.create(this, clickDigitData[i], baseCanvas, CPopupClickArea.except_digit + i);
                     }
                 }
-                clickLeft = CPopupClickArea.create(this, clickLeftData, baseCanvas, 3);
-                clickRight = CPopupClickArea.create(this, clickRightData, baseCanvas, 4);
+                clickLeft = CPopupClickArea.create(this, clickLeftData, baseCanvas, CPopupClickArea.except_left);
+                clickRight = CPopupClickArea.create(this, clickRightData, baseCanvas, CPopupClickArea.except_right);
                 icoDisplay = CIconVector.create(icoDisplayData, baseCanvas);
                 for (int i = 0; i < 12; i++)
                 {
@@ -395,31 +395,31 @@ namespace valbefen
             {
                 switch (_key)
                 {
-                    case 1:
-                        // OK ignores the state of the OK button, so the callback can receive a
-                        // range that checkDate rejected.
+                    case CPopupClickArea.except_ok:
+                        // OK in the secondary state that checkDate gives a rejected range is no
+                        // primary press, so such a range is not taken.
                         onOk();
                         break;
-                    case 2:
+                    case CPopupClickArea.except_esc:
                         onAbort();
                         break;
-                    case 3:
+                    case CPopupClickArea.except_left:
                         onLeft();
                         break;
-                    case 4:
+                    case CPopupClickArea.except_right:
                         onRight();
                         break;
-                    case 10:
-                    case 11:
-                    case 12:
-                    case 13:
-                    case 14:
-                    case 15:
-                    case 16:
-                    case 17:
-                    case 18:
-                    case 19:
-                        setDigit(_key - 10);
+                    case CPopupClickArea.except_digit:
+                    case CPopupClickArea.except_digit + 1:
+                    case CPopupClickArea.except_digit + 2:
+                    case CPopupClickArea.except_digit + 3:
+                    case CPopupClickArea.except_digit + 4:
+                    case CPopupClickArea.except_digit + 5:
+                    case CPopupClickArea.except_digit + 6:
+                    case CPopupClickArea.except_digit + 7:
+                    case CPopupClickArea.except_digit + 8:
+                    case CPopupClickArea.except_digit + 9:
+                        setDigit(_key - CPopupClickArea.except_digit);
                         break;
                 }
             }
