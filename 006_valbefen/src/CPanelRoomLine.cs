@@ -1,194 +1,201 @@
 using System;
-using System.Collections.Generic;
-using System.Windows;
 using System.Windows.Controls;
-using System.Xml;
 using hs_client_framework;
 
-namespace valbefen {
-	/// <summary>
-	/// Room entry. Only type 1 is shown as selectable.
-	/// </summary>
-	class CRoomItem {
-		public CRoomItem(int _type) {
-			myType = _type;
-		}
 
-		public int myId = 0;
-		public int myType;
-		public string myText = "";
+namespace valbefen
+{
+    /// <summary>
+    /// One clickable row of the room list; its position is derived from its row index, so rows are
+    /// laid out by index rather than by layout panels.
+    /// </summary>
+    class CPanelRoomLine : Canvas
+    {
 
-	   	public int myDeviceGroup = 0;
+        public delegate void DelegateOnClick(int _key);
 
 
-		public void onProjectData(XmlReader _xml) {
-			// Missing id or device_group attributes leave 0. Non-numeric values throw.
-			myText = _xml.GetAttribute ("txt");		
-			String n = _xml.GetAttribute ("id");
-			if (n != null) {
-				myId = Int32.Parse (n);
-			}
+        DelegateOnClick onClick;
 
-			n = _xml.GetAttribute ("device_group");
-			if (n != null) {
-				myDeviceGroup = Int32.Parse (n);
-			}
-		}
+        int clickKey;
+        private bool myIsDown = false;
+        private bool myActive = true;
 
-		public void displayItem(CPanelRoomLine _roomLine, String _skinIcon) {
-			_roomLine.setData(
-				myType==1,	// Selectable?
-				myText,		// Displayed Text
-				_skinIcon);
-		}
-	}
+        private CIconVector myIconDown;
+        private CIconVector myIconBg;
 
-	class CRooms {
+        private int aktLine;
+        private CPanelRooms panelRooms;
+        private CRoomRowData rowData;
 
-		static Dictionary<int, CRoomItem> roomItemDict = null;
-
-		public static CRoomItem getById(int _id) {
-
-			if((roomItemDict != null) && (roomItemDict.ContainsKey(_id)))
-			{
-				return roomItemDict[_id];
-			}		
-			return null;
-		}
-
-		/// <summary>
-		/// Dictionary.Add throws on a duplicate id, including two rooms both left at id 0.
-		/// </summary>
-		public static void addNewRoom(CRoomItem _room) {
-
-			if(roomItemDict == null) {
-				roomItemDict = new Dictionary<int, CRoomItem>();
-			}
-
-			roomItemDict.Add(_room.myId, _room);
-
-		}
-
-	}
-
-	/// <summary>
-	/// Column layout from the design file. Missing left or width attributes throw on parse.
-	/// </summary>
-	public class CColData {
-
-		public void onDesignData(System.Xml.XmlReader _xml) {
-			myLeft = Int32.Parse (_xml.GetAttribute ("left"));
-			myWidth = Int32.Parse (_xml.GetAttribute ("width"));
-			myIconDownName = _xml.GetAttribute ("ico_down");
-
-			if (!_xml.IsEmptyElement)
-			{
-				String endTag = _xml.Name;
-				while (_xml.Read())
-				{
-					if ((_xml.NodeType == System.Xml.XmlNodeType.EndElement) && (_xml.Name == endTag))
-					{
-						break;
-					}
-					if(_xml.NodeType == System.Xml.XmlNodeType.Element) {
-						switch (_xml.Name) {
-						case "txt_1": {
-								txt1Data = new CTextData(_xml);
-								break;
-							}
-						case "txt_2": {
-								txt2Data = new CTextData(_xml);
-								break;
-							}
-						}
-					}
-				}
-			}
-		}
+        private CText myText;
 
 
-		public int myLeft = 0;
-		public int myWidth = 0;
-		public CTextData txt1Data = null;
-		public CTextData txt2Data = null;
+        public CPanelRoomLine(CPanelRooms _panelRooms,CRoomRowData _rowData, int _aktLine)
+        {
+            this.panelRooms = _panelRooms;
+            this.rowData = _rowData;
+            this.aktLine = _aktLine;
 
-		public String myIconDownName = "";
+            // Row offset grows linearly with the index, e.g. top 100, offset 60, row 2 gives y
+            // 220.
+            int aktY = rowData.myTop + aktLine * rowData.myOffset;
 
-		}
+            this.Width = rowData.myWidth;
+            this.Height = rowData.myHeight;
 
-	public class CMenuItem {
+            this.SetValue(Canvas.LeftProperty, (double)rowData.myLeft);
+            this.SetValue(Canvas.TopProperty, (double)aktY);
 
-		public String myText1 = "";
-		public String myText2 = "";
-		public String myIconName = "";
-		private List<CCmdBase> myCmdList;
+        }
 
-		private bool ownsFavorites = false;
+        public void run()
+        {
+            try
+            {
+                // The background starts with an empty icon name and gets its real icon through
+                // setData or clearData.
+                myIconBg = CIconVector.create("", this.rowData.myWidth, this.rowData.myHeight, this);
+                myIconDown = CIconVector.create(rowData.myIconDownName, this.rowData.myWidth, this.rowData.myHeight, this);
 
-		public CMenuItem () {
-			myCmdList = new List<CCmdBase>();
-		}
+                this.myIconDown.Visibility = System.Windows.Visibility.Hidden;
 
-		public void onProjectData(XmlReader _xml)
-		{
-			myText1 = _xml.GetAttribute ("txt1");		
-			myText2 = _xml.GetAttribute ("txt2");		
-			myIconName = _xml.GetAttribute ("ico");		
+                this.myText = new CText(this.rowData.txtData);
+                this.myText.run(this);
 
-			if (!_xml.IsEmptyElement)
-			{
-				String endTag = _xml.Name;
-				while (_xml.Read())
-				{
-					if ((_xml.NodeType == XmlNodeType.EndElement) && (_xml.Name == endTag))
-					{
-						break;
-					}
+                this.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(btn_MouseLeftButtonDown);
+                this.MouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(btn_MouseLeftButtonUp);
+                this.MouseLeave += new System.Windows.Input.MouseEventHandler(btn_MouseLeave);
+            }
+            catch (Exception e)
+            {
+                CLog.logError(e.ToString());
+            }
+        }
+
+        public void setClick(DelegateOnClick _onClick)
+        {
+            onClick = _onClick;
+        }
+
+        public void setClick(DelegateOnClick _onClick, int _clickKey)
+        {
+            onClick = _onClick;
+            this.clickKey = _clickKey;
+        }
 
 
-					if (_xml.NodeType == XmlNodeType.Element)          
-					{        
+        #region Buttonaktion
 
-						switch(_xml.Name) {
-						case "cmd": {
-								var myCmd = CCommand.onProjectData(_xml);
-								if(myCmd != null) {
-									myCmdList.Add(myCmd);
+        public void btn_MouseLeave(object sender, System.EventArgs e)
+        {
+            try
+            {
+                if (this.myIsDown)
+                {
+                    this.myIconDown.Visibility = System.Windows.Visibility.Hidden;
+                    this.myIsDown = false;
+                }
+            }
+            catch (Exception exep)
+            {
+                CLog.logError(exep.ToString());
+            }
+        }
 
-									// Sticky OR: one favorites-owning command marks the whole
-									// item.
-									ownsFavorites = ownsFavorites || myCmd._ownsFavorites;
-								}
-								break;
-							}
-						}
-					}
+        public void btn_MouseLeftButtonUp(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            try
+            {
+                if (this.myIsDown)
+                {
+                    this.myIconDown.Visibility = System.Windows.Visibility.Hidden;
+                    this.myIsDown = false;
+                }
+            }
+            catch (Exception exep)
+            {
+                CLog.logError(exep.ToString());
+            }
+        }
 
-				}
-			}
-		}
+        /// <summary>
+        /// The click fires on press, not on release, so a finger dragged off the row still triggers
+        /// it; inactive rows only ignore the press.
+        /// </summary>
+        public void btn_MouseLeftButtonDown(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            try
+            {
+                if (this.myActive)
+                {
+                    this.myIconDown.Visibility = System.Windows.Visibility.Visible;
+                    this.myIsDown = true;
+                    if (onClick != null)
+                        onClick.Invoke(this.clickKey);
+                }
+            }
+            catch (Exception exep)
+            {
+                CLog.logError(exep.ToString());
+            }
+        }
 
-		/// <summary>
-		/// The first throwing command stops the remaining ones. The error is logged only.
-		/// </summary>
-		public void onClick() {
-			try {
-				foreach(var cmd in myCmdList) {
-					cmd.onClick();
-				}
-			} catch (System.Exception e) {
-				CLog.logError(e.ToString());
-			}
-		}
+        #endregion
 
-		public void displayItem(CPanelMenuBtn _mnuBtn, String _skinIcon) {
-			_mnuBtn.setData(
-				myIconName,	// ico
-				myText1,	// Displayed Text
-				myText2,	// Displayed Text
-				_skinIcon,	// Symbol Background
-				ownsFavorites	// User Data Display favorite mark 
-			);
-		}
-	}
+
+
+        /// <summary>
+        /// Resets the pressed highlight because a row may be refilled while a press on its previous
+        /// content is still shown.
+        /// </summary>
+        public void setData(bool _isActive, String _text, String _bgIcon)
+        {
+            try
+            {
+
+                this.myActive = _isActive;
+                this.myIconDown.Visibility = System.Windows.Visibility.Hidden;
+
+                if (myActive)
+                {
+                    this.myText._fontColor = this.rowData.txtColorActive;
+                }
+                else
+                {
+                    this.myText._fontColor = this.rowData.txtColorInactive;
+                }
+
+                myText._text = _text;
+
+                this.myIconBg._icon = _bgIcon;
+            }
+            catch (Exception e)
+            {
+                CLog.logError(e.ToString());
+            }
+
+        }
+
+        /// <summary>
+        /// Marks the row inactive so presses on an empty row do nothing.
+        /// </summary>
+        public void clearData(String _bgIcon)
+        {
+            try
+            {
+
+                this.myActive = false;
+                this.myIconDown.Visibility = System.Windows.Visibility.Hidden;
+                myText._fontColor = rowData.txtColorInactive;
+                myText._text = "";
+                this.myIconBg._icon = _bgIcon;
+            }
+            catch (Exception e)
+            {
+                CLog.logError(e.ToString());
+            }
+
+        }
+    }
 }
