@@ -114,12 +114,10 @@ namespace Quadconverter
                         continue;
 
                     string p = directories[i];
-                    DirectoryInfo info = new DirectoryInfo(p);
 
                     CTemplate newTemplate = new CTemplate();
 
-                    string path = directories[i];
-                    String[] arrayPath = path.Split(Path.DirectorySeparatorChar);
+                    String[] arrayPath = p.Split(Path.DirectorySeparatorChar);
                     newTemplate.id = arrayPath[arrayPath.Length - 1];
 
                     string[] directoriesDesigns = Directory.GetDirectories(p);
@@ -176,12 +174,10 @@ namespace Quadconverter
                         continue;
 
                     string p = directories[i];
-                    DirectoryInfo info = new DirectoryInfo(p);
 
                     CPlugin newPlugin = new CPlugin();
 
-                    string path = directories[i];
-                    String[] arrayPath = path.Split(Path.DirectorySeparatorChar);
+                    String[] arrayPath = p.Split(Path.DirectorySeparatorChar);
                     newPlugin.id = arrayPath[arrayPath.Length - 1];
 
                     string[] directoriesDesigns = Directory.GetDirectories(p);
