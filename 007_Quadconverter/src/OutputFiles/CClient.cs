@@ -636,19 +636,19 @@ namespace Quadconverter.OutputFiles
                         // Set once this room's header entry has been written, so each room gets at
                         // most one header. The header's group comes from the first matching device
                         // of the room.
-                        bool gutt = false;
+                        bool headerWritten = false;
                         foreach (CDevice d in room.devicesToUsergroup.Keys)
                         {
                             if (new List<CDevice>(fdtd.Values).Contains(d) && !processed.Contains(d))
                             {
-                                if (!gutt)
+                                if (!headerWritten)
                                 {
                                     xOut.WriteStartElement("device");
                                     xOut.WriteAttributeString("id", "0");
                                     xOut.WriteAttributeString("text", room.ftext);
                                     xOut.WriteAttributeString("group", room.devicesToUsergroup[d].ToString());
                                     xOut.WriteEndElement();
-                                    gutt = true;
+                                    headerWritten = true;
                                 }
                                 CFunctionDevice fd2 = null;
                                 // Looks up the function device whose device has the same id as d.
