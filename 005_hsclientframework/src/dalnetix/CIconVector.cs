@@ -237,18 +237,7 @@ namespace hs_client_framework
 					if (myHeight != value) {
 						myHeight = value;
 						if (icoCanvas != null) {
-							if (myHeight != icoCanvas.Height || myWidth != icoCanvas.Width) {
-								// Both axes are rescaled from the icon's own size; a 20-wide icon
-								// in a 40-wide control gets ScaleX 2.
-								double scaleWidth = myWidth / icoCanvas.Width;
-								double scaleHeight = myHeight / icoCanvas.Height;
-								ScaleTransform transform = new ScaleTransform ();
-								transform.ScaleX = scaleWidth;
-								transform.ScaleY = scaleHeight;
-								icoCanvas.RenderTransform = transform;
-							} else {
-								icoCanvas.RenderTransform = null;
-							}
+							scaleIcon ();
 						}
 						Height = myHeight;
 					}
@@ -287,16 +276,7 @@ namespace hs_client_framework
 					if (myWidth != value) {
 						myWidth = value;
 						if (icoCanvas != null) {
-							if (myWidth != icoCanvas.Width || myHeight != icoCanvas.Height) {
-								double scaleWidth = myWidth / icoCanvas.Width;
-								double scaleHeight = myHeight / icoCanvas.Height;
-								ScaleTransform transform = new ScaleTransform ();
-								transform.ScaleX = scaleWidth;
-								transform.ScaleY = scaleHeight;
-								icoCanvas.RenderTransform = transform;
-							} else {
-								icoCanvas.RenderTransform = null;
-							}
+							scaleIcon ();
 						}
 						Width = myWidth;
 					}
@@ -393,20 +373,31 @@ namespace hs_client_framework
 			get { return myClipBottom; }
 		}
 
+		/// <summary>
+		/// Both axes are rescaled from the icon's own size; a 20-wide icon in a 40-wide control gets
+		/// ScaleX 2. An icon shown at its own size gets no transform.
+		/// </summary>
+		private void scaleIcon ()
+		{
+			if (myWidth != icoCanvas.Width || myHeight != icoCanvas.Height) {
+				double scaleWidth = myWidth / icoCanvas.Width;
+				double scaleHeight = myHeight / icoCanvas.Height;
+				ScaleTransform transform = new ScaleTransform ();
+				transform.ScaleX = scaleWidth;
+				transform.ScaleY = scaleHeight;
+				icoCanvas.RenderTransform = transform;
+			} else {
+				icoCanvas.RenderTransform = null;
+			}
+		}
+
 		private void displayIcon ()
 		{
 			try {
 				icoCanvas = iconArchiv.getDepotIcon (myIconName);
 				// The depot canvas is shared, so any scaling is put on it here and removed again
 				// when it is returned.
-				if (myWidth != icoCanvas.Width || myHeight != icoCanvas.Height) {
-				    	double scaleWidth = myWidth / icoCanvas.Width;
-					double scaleHeight = myHeight / icoCanvas.Height;
-					ScaleTransform transform = new ScaleTransform ();
-					transform.ScaleX = scaleWidth;
-					transform.ScaleY = scaleHeight;
-					icoCanvas.RenderTransform = transform;
-				}
+				scaleIcon ();
 				Children.Add (icoCanvas);
 			}
 			catch (Exception err)
