@@ -30,8 +30,7 @@ namespace de.welvavia.config_lib {
 			set { this._SlotType = value; }
 		}
 		public string SlotTypeString {
-            // SlotType is null when a slot has no type attribute; it is then read as empty.
-            get { return CTranslate.Lng.Translate("#qtpl.slot_" + (this._SlotType ?? string.Empty).ToLower()); }
+            get { return CTranslate.Lng.Translate("#qtpl.slot_" + this._SlotType.ToLower()); }
 		}
 	}
 }

@@ -233,7 +233,9 @@ namespace de.welvavia.config_lib {
                             if(text != null) item.Text = CTranslate.Lng.Translate(text);
                             string hp = xml.GetAttribute("help");
                             if(hp != null) item.ShortHelp = CTranslate.Lng.Translate(hp);
-                            item.SlotType = xml.GetAttribute("type");
+                            // A slot without a type attribute keeps the empty type.
+                            string type = xml.GetAttribute("type");
+                            if(type != null) item.SlotType = type;
                             // add slot to template
                             _plug.Slots.Add(item);
                             break;

@@ -557,8 +557,8 @@ namespace de.welvavia.config_net.data
                     // Slot types are compared case-insensitively. A "KO_" type links to a bus
                     // object, with subclass "isNum" for KO_NUM, "isAlpha" for KO_ALPHA and an
                     // empty subclass otherwise. SEQ links to a sequence and SCENE to a scene. Any
-                    // other type, or none, leaves Link null, but the slot is still added.
-                    if (_slot.Slot.SlotType != null && _slot.Slot.SlotType.ToUpper().StartsWith("KO_"))
+                    // other type leaves Link null, but the slot is still added.
+                    if (_slot.Slot.SlotType.ToUpper().StartsWith("KO_"))
                     {
                         if (_slot.Slot.SlotType.ToUpper().CompareTo("KO_NUM") == 0)
                         {
@@ -570,11 +570,11 @@ namespace de.welvavia.config_net.data
                         }
                         _slot.Link = new CObjectLink(this, new int[] { CHsCobjectEIB.DataType, CHsCobjectInternal.DataType }, _subcls);
                     }
-                    else if (_slot.Slot.SlotType != null && _slot.Slot.SlotType.ToUpper().CompareTo("SEQ") == 0)
+                    else if (_slot.Slot.SlotType.ToUpper().CompareTo("SEQ") == 0)
                     {
                         _slot.Link = new CObjectLink(this, CHsSequence.DataType);
                     }
-                    else if (_slot.Slot.SlotType != null && _slot.Slot.SlotType.ToUpper().CompareTo("SCENE") == 0)
+                    else if (_slot.Slot.SlotType.ToUpper().CompareTo("SCENE") == 0)
                     {
                         _slot.Link = new CObjectLink(this, CHsScene.DataType);
                     }
