@@ -26,7 +26,6 @@ namespace de.welvavia.config_net.ui.dialog
         public void Clear()
         {
             this._data.Clear();
-            this._data = new List<CMetaObject>();
             this._selected = null;
             lvItems.Items.Clear();
         }
