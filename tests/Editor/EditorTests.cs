@@ -372,7 +372,11 @@ namespace Tests.Editor
             FDock form = Open();
             try
             {
-                Key(Row(form, Node(View(form, CQuadMenu.DataType).Nodes, "Rooms"), 41), Keys.Delete);
+                PictureBox preview = Find<PictureBox>(Panel<FDockPreview>(form));
+                TreeNode node = Node(View(form, CQuadMenu.DataType).Nodes, "Rooms");
+                Pump(() => preview.Visible);
+                object root = preview.Image;
+                Key(Row(form, node, 41, () => preview.Image != root), Keys.Delete);
             }
             finally
             {
