@@ -43,16 +43,18 @@ namespace de.welvavia.config_lib {
 		
 		/// <summary>
 		/// Returns true only when this call created the mutex. An existing mutex of the same name
-		/// gives false and still overwrites the held reference.
+		/// gives false; its handle is closed, and the held mutex stays held.
 		/// </summary>
 		public static bool Create(string _key) {
 		    bool createdNew = false;
 		    try {
-		        _mutex = new Mutex(true, _key, out createdNew);
+		        Mutex mutex = new Mutex(true, _key, out createdNew);
 		        if(createdNew) {
 		        	// initiallyOwned: the creating thread owns it once, as often as Free releases it
+		        	_mutex = mutex;
 		        	return true;
         		}
+		        mutex.Close();
 		    }
 		    catch(Exception ex) {
 		    	CLog.Error.Log("#error.project.lock", ex);

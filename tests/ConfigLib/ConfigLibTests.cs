@@ -177,5 +177,20 @@ namespace Tests.ConfigLib
             CMutex.Free();
             Assert.False(CMutex.Exist(key2));
         }
+
+        [Fact]
+        public void Mutex_CreateOnATakenKeyKeepsTheHeldOne()
+        {
+            string held = CMutex.CreateKey("T", Path.GetRandomFileName());
+            string taken = CMutex.CreateKey("T", Path.GetRandomFileName());
+            using (System.Threading.Mutex other = new System.Threading.Mutex(false, taken))
+            {
+                Assert.True(CMutex.Create(held));
+                Assert.False(CMutex.Create(taken));
+                CMutex.Free();
+                Assert.False(CMutex.Exist(held));
+                Assert.True(CMutex.Exist(taken));
+            }
+        }
     }
 }
