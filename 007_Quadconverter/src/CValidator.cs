@@ -88,6 +88,7 @@ namespace Quadconverter
                 foreach (Quadconverter.Datatypes.CFloor floor in _floors)
                 {
                     Quadconverter.Datatypes.CFloor l_floor = floor;
+                    Quadconverter.Datatypes.CFloor l_up = null;
                     if (l_idList.Contains(l_floor.id))
                     {
                         CLog.logError("FloorID (" + l_floor.id + ") ist doppelt.", CLog.Errortype.fatal, "kfdoubfloo", CLog.Itemtype.floor, l_floor.id);
@@ -114,13 +115,22 @@ namespace Quadconverter
                     }
                     else
                     {
-                        // Linking happens even when the floor names itself as parent. That floor
-                        // then becomes its own child and the recursive check below does not end.
-                        Quadconverter.Datatypes.CFloor.getFloorByID(l_floor.pidNo, _floors).childFloors.Add(l_floor);
-                        l_floor.isChild = true;
+                        // Walks up the links made so far. Coming back to this floor means that
+                        // linking it would close a loop, so it stays unlinked.
+                        l_up = Quadconverter.Datatypes.CFloor.getFloorByID(l_floor.pidNo, _floors);
+                        while (l_up != null && l_up != l_floor)
+                        {
+                            l_up = l_up.isChild ? Quadconverter.Datatypes.CFloor.getFloorByID(l_up.pidNo, _floors) : null;
+                        }
+                        if (l_up == null)
+                        {
+                            Quadconverter.Datatypes.CFloor.getFloorByID(l_floor.pidNo, _floors).childFloors.Add(l_floor);
+                            l_floor.isChild = true;
+                        }
                     }
 
-                    if (l_floor.id == l_floor.pidNo)
+                    // A floor that is its own parent, or its own ancestor through a loop.
+                    if (l_floor.id == l_floor.pidNo || l_up == l_floor)
                     {
                         CLog.logError("Floor " + l_floor + ": darf kein eigener Elternfloor sein", CLog.Errortype.fatal, "kfflooown",CLog.Itemtype.floor,l_floor.id);
                         valid = false;
@@ -300,14 +310,13 @@ namespace Quadconverter
                     // validate browser data:
                     if (menu.urlmode == 1)
                     {
-                        // Logged without making the result invalid. A null url0 then throws on
-                        // StartsWith below.
+                        // Logged without making the result invalid.
                         if (menu.url0 == null || menu.url0 == "")
                         {
                             CLog.logError("URL des Browser ist ungültig", CLog.Errortype.fatal, "kfbrowsempty", CLog.Itemtype.menu, menu.id);
                         }
                         // check for http extention
-                        if (!menu.url0.StartsWith("http://") && !menu.url0.StartsWith("https://"))
+                        if (menu.url0 != null && !menu.url0.StartsWith("http://") && !menu.url0.StartsWith("https://"))
                         {
                             menu.url0 = "http://" + menu.url0;
                         }
@@ -315,23 +324,23 @@ namespace Quadconverter
                     if (menu.urlmode == 2)
                     {
                         // check for http extentions
-                        if (menu.url1 != "" && !menu.url1.StartsWith("http://") && !menu.url1.StartsWith("https://"))
+                        if (!String.IsNullOrEmpty(menu.url1) && !menu.url1.StartsWith("http://") && !menu.url1.StartsWith("https://"))
                         {
                             menu.url1 = "http://" + menu.url1;
                         }
-                        if (menu.url2 != "" && !menu.url2.StartsWith("http://") && !menu.url2.StartsWith("https://"))
+                        if (!String.IsNullOrEmpty(menu.url2) && !menu.url2.StartsWith("http://") && !menu.url2.StartsWith("https://"))
                         {
                             menu.url2 = "http://" + menu.url2;
                         }
-                        if (menu.url3 != "" && !menu.url3.StartsWith("http://") && !menu.url3.StartsWith("https://"))
+                        if (!String.IsNullOrEmpty(menu.url3) && !menu.url3.StartsWith("http://") && !menu.url3.StartsWith("https://"))
                         {
                             menu.url3 = "http://" + menu.url3;
                         }
-                        if (menu.url4 != "" && !menu.url4.StartsWith("http://") && !menu.url4.StartsWith("https://"))
+                        if (!String.IsNullOrEmpty(menu.url4) && !menu.url4.StartsWith("http://") && !menu.url4.StartsWith("https://"))
                         {
                             menu.url4 = "http://" + menu.url4;
                         }
-                        if (menu.url5 != "" && !menu.url5.StartsWith("http://") && !menu.url5.StartsWith("https://"))
+                        if (!String.IsNullOrEmpty(menu.url5) && !menu.url5.StartsWith("http://") && !menu.url5.StartsWith("https://"))
                         {
                             menu.url5 = "http://" + menu.url5;
                         }
@@ -433,7 +442,7 @@ namespace Quadconverter
                                 CLog.logError("URL des Browser ist ungültig", CLog.Errortype.fatal, "kfbrowsempty", CLog.Itemtype.myTouchButton, button.id);
                             }
                             // check for http extention
-                            if (!button.url0.StartsWith("http://") && !button.url0.StartsWith("https://"))
+                            if (button.url0 != null && !button.url0.StartsWith("http://") && !button.url0.StartsWith("https://"))
                             {
                                 button.url0 = "http://" + button.url0;
                             }
@@ -441,23 +450,23 @@ namespace Quadconverter
                         if (button.urlmode == 2)
                         {
                             // check for http extentions
-                            if (button.url1 != "" && !button.url1.StartsWith("http://") && !button.url1.StartsWith("https://"))
+                            if (!String.IsNullOrEmpty(button.url1) && !button.url1.StartsWith("http://") && !button.url1.StartsWith("https://"))
                             {
                                 button.url1 = "http://" + button.url1;
                             }
-                            if (button.url2 != "" && !button.url2.StartsWith("http://") && !button.url2.StartsWith("https://"))
+                            if (!String.IsNullOrEmpty(button.url2) && !button.url2.StartsWith("http://") && !button.url2.StartsWith("https://"))
                             {
                                 button.url2 = "http://" + button.url2;
                             }
-                            if (button.url3 != "" && !button.url3.StartsWith("http://") && !button.url3.StartsWith("https://"))
+                            if (!String.IsNullOrEmpty(button.url3) && !button.url3.StartsWith("http://") && !button.url3.StartsWith("https://"))
                             {
                                 button.url3 = "http://" + button.url3;
                             }
-                            if (button.url4 != "" && !button.url4.StartsWith("http://") && !button.url4.StartsWith("https://"))
+                            if (!String.IsNullOrEmpty(button.url4) && !button.url4.StartsWith("http://") && !button.url4.StartsWith("https://"))
                             {
                                 button.url4 = "http://" + button.url4;
                             }
-                            if (button.url5 != "" && !button.url5.StartsWith("http://") && !button.url5.StartsWith("https://"))
+                            if (!String.IsNullOrEmpty(button.url5) && !button.url5.StartsWith("http://") && !button.url5.StartsWith("https://"))
                             {
                                 button.url5 = "http://" + button.url5;
                             }
@@ -509,11 +518,11 @@ namespace Quadconverter
                     {
                         if (list2.url0 == null || list2.url0 == "")
                         {
-                            // Only logged. A null url0 throws on StartsWith just below.
+                            // Only logged.
                             CLog.logError("URL des Browser ist ungültig", CLog.Errortype.fatal, "kfbrowsempty", CLog.Itemtype.browser, list2.id);
                         }
                         // check for http extention
-                        if (!list2.url0.StartsWith("http://") && !list2.url0.StartsWith("https://"))
+                        if (list2.url0 != null && !list2.url0.StartsWith("http://") && !list2.url0.StartsWith("https://"))
                         {
                             list2.url0 = "http://" + list2.url0;
                         }
@@ -521,23 +530,23 @@ namespace Quadconverter
                     if (list2.urlmode == 2)
                     {
                         // check for http extentions
-                        if (list2.url1 != "" && !list2.url1.StartsWith("http://") && !list2.url1.StartsWith("https://"))
+                        if (!String.IsNullOrEmpty(list2.url1) && !list2.url1.StartsWith("http://") && !list2.url1.StartsWith("https://"))
                         {
                             list2.url1 = "http://" + list2.url1;
                         }
-                        if (list2.url2 != "" && !list2.url2.StartsWith("http://") && !list2.url2.StartsWith("https://"))
+                        if (!String.IsNullOrEmpty(list2.url2) && !list2.url2.StartsWith("http://") && !list2.url2.StartsWith("https://"))
                         {
                             list2.url2 = "http://" + list2.url2;
                         }
-                        if (list2.url3 != "" && !list2.url3.StartsWith("http://") && !list2.url3.StartsWith("https://"))
+                        if (!String.IsNullOrEmpty(list2.url3) && !list2.url3.StartsWith("http://") && !list2.url3.StartsWith("https://"))
                         {
                             list2.url3 = "http://" + list2.url3;
                         }
-                        if (list2.url4 != "" && !list2.url4.StartsWith("http://") && !list2.url4.StartsWith("https://"))
+                        if (!String.IsNullOrEmpty(list2.url4) && !list2.url4.StartsWith("http://") && !list2.url4.StartsWith("https://"))
                         {
                             list2.url4 = "http://" + list2.url4;
                         }
-                        if (list2.url5 != "" && !list2.url5.StartsWith("http://") && !list2.url5.StartsWith("https://"))
+                        if (!String.IsNullOrEmpty(list2.url5) && !list2.url5.StartsWith("http://") && !list2.url5.StartsWith("https://"))
                         {
                             list2.url5 = "http://" + list2.url5;
                         }
@@ -591,8 +600,7 @@ namespace Quadconverter
             // A level may hold floors or rooms but not both. Only logged.
             if (_floor.childFloors.Count > 0 && _floor.childRooms.Count > 0) CLog.logError("Ebene enthält Ebenen und Räume", CLog.Errortype.fatal, "kfflooroom", CLog.Itemtype.floor, _floor.id);
 
-            // Recursion has no cycle guard, so a floor that is its own parent recurses until the
-            // stack overflows.
+            // Ends because floors are linked without loops.
             foreach (Quadconverter.Datatypes.CFloor sub_floor in _floor.childFloors)
             {                             
                  checkFloorsRec(sub_floor);

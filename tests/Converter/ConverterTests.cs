@@ -89,12 +89,29 @@ namespace Tests.Converter
         [InlineData("usergrp=\"1\"", "usergrp=\"61\"", "kfusergoor")]
         [InlineData("floorid=\"1\" usergrps", "floorid=\"9\" usergrps", "kfroompar")]
         [InlineData("tpl=\"switch\"", "tpl=\"dimmer\"", "kftempdevnf")]
+        [InlineData("floorid=\"0\" usergrps", "floorid=\"3\" usergrps=\"1\" /><floor id=\"3\" caption=\"Upper floor\" floorid=\"1\" usergrps", "kfflooown")]
         public void BrokenRuleEndsFatalWithItsKey(string _from, string _to, string _key)
         {
             string home = Convert("submit", s => s.Replace(_from, _to));
             string log = Read(home, @"quadconfig\transfer\transfer.log");
             Assert.Contains("<state>2</state>", log);
             Assert.Contains("key=\"" + _key + "\"", log);
+        }
+
+        /// <summary>
+        /// A browser place (menu, MyTouch button, browser) in a URL mode without its URL
+        /// attributes is checked, and the files are still written.
+        /// </summary>
+        [Theory]
+        [InlineData("list=\"2\"", "urlmode=\"1\" list=\"2\"")]
+        [InlineData("list=\"2\"", "urlmode=\"2\" list=\"2\"")]
+        [InlineData("</menues>", "</menues><mytouch><mytouchbtns id=\"40\" usergrps=\"1\"><mytouchbtn id=\"41\" caption=\"Web\" img=\"lamp.xaml\" close=\"true\" urlmode=\"1\" /></mytouchbtns></mytouch>")]
+        [InlineData("</menues>", "</menues><browsers><browser id=\"50\" caption=\"Web\" usergrps=\"1\" urlmode=\"1\" sb=\"false\" /></browsers>")]
+        public void MissingUrlIsCheckedAndFilesAreWritten(string _from, string _to)
+        {
+            string home = Convert("submit", s => s.Replace(_from, _to));
+            Assert.DoesNotContain("kfexcproj", Read(home, @"quadconfig\transfer\transfer.log"));
+            Assert.Contains("<mnu_item ", Read(home, @"hsupload\quad\client\client_project.xml"));
         }
 
         [Fact]
