@@ -80,11 +80,15 @@ namespace de.welvavia.config_net
 
         System.IO.FileSystemWatcher _WatchProject = null;
 
-        public CHsProject() 
+        /// <summary>
+        /// The watcher raises its events on the thread of _ui, the window that shows the project.
+        /// </summary>
+        public CHsProject(System.ComponentModel.ISynchronizeInvoke _ui) 
         { 
             // The watcher stays disabled until Open has finished loading, so a rename during the
             // load cannot start a reload.
             _WatchProject = new FileSystemWatcher();
+            _WatchProject.SynchronizingObject = _ui;
             _WatchProject.Renamed += new RenamedEventHandler(_WatchProject_Renamed);
         }
 
@@ -164,9 +168,9 @@ namespace de.welvavia.config_net
         }
 
         /// <summary>
-        /// Runs on a watcher thread, not the UI thread. The export is taken as rewritten when a
-        /// rename produces the export's own path, for example when a temporary file is renamed onto
-        /// it.
+        /// Runs on the window's thread, as the reads of the project do. The export is taken as
+        /// rewritten when a rename produces the export's own path, for example when a temporary
+        /// file is renamed onto it.
         /// </summary>
         private void _WatchProject_Renamed(Object sender, RenamedEventArgs e)
         {
@@ -265,7 +269,8 @@ namespace de.welvavia.config_net
         /// <summary>
         /// Streams the project XML. Items found in it are added in document order, and any of the
         /// five system items that is missing is created afterwards with a new ID. A failure
-        /// anywhere is logged and keeps the items read up to that point.
+        /// anywhere is logged and keeps the items read up to that point; Save then refuses to write
+        /// that part of the project over the file.
         /// </summary>
         private void LoadFromProject(String _xmlFile)
         {
@@ -510,10 +515,14 @@ namespace de.welvavia.config_net
             catch (Exception x)
             {
                 CLog.Error.Log("#error.project.openxml", x);
+                _fullXML = String.Empty;
             }
 
         }
 
+        /// <summary>
+        /// The lines between the START and END markers, or null when the file can't be read.
+        /// </summary>
         private List<String> ReadFromHS3(String _path)
         {
             List<String> lines = new List<string>();
@@ -548,6 +557,7 @@ namespace de.welvavia.config_net
                 CLog.Error.LogUI(String.Format(CTranslate.Lng.Translate("#msg.proj.reload"), x.Message));
                 CLog.Error.LogFile(String.Format(CTranslate.Lng.Translate("#msg.proj.reload"), x.Message));
                 CLog.Error.LogFile(x.ToString());
+                return null;
             }
 
             return lines;
@@ -564,6 +574,8 @@ namespace de.welvavia.config_net
             {
 
                 List<String> lines=ReadFromHS3(_path);
+                if (lines == null)
+                    return;
 
                 for (int i = 0; i < lines.Count; i++)
                 {
@@ -657,6 +669,9 @@ namespace de.welvavia.config_net
 
             // neue HS3-Datei einlesen
             List<String> lines = ReadFromHS3(_fullHS3);
+            // An export that can't be read leaves the project's export objects as they are.
+            if (lines == null)
+                return;
 
             for (int i = 0; i < lines.Count; i++)
             {
@@ -690,6 +705,7 @@ namespace de.welvavia.config_net
                             item = CreateItem(type, false);
                             if (item == null)
                                 continue;
+                            item.IsHS3 = true;
 
                             // zusaetzliche Daten sind der aktuellen Quelle
                             item.Tag = daten;
@@ -716,6 +732,7 @@ namespace de.welvavia.config_net
                             
                             if (item != null)
                             {
+                                item.IsHS3 = true;
                                 item.Tag = daten;
 
                                 try
@@ -986,8 +1003,8 @@ namespace de.welvavia.config_net
             try
             {
                 // Writing to a temporary file keeps a half-written XML from reaching the project
-                // folder. An error inside the writer is logged, and whatever was written is still
-                // copied over.
+                // folder. An error inside the writer is logged and ends the save, so project.xml and
+                // the files after it stay as they were.
                 String tmpFile = Path.GetTempFileName();
 
                 List<CObjectLink> links = new List<CObjectLink>();
@@ -1027,6 +1044,7 @@ namespace de.welvavia.config_net
                     catch (Exception x)
                     {
                         CLog.Error.Log("#error.project.savexml", x);
+                        return;
                     }
 
                     xml.Close();
@@ -1095,8 +1113,8 @@ namespace de.welvavia.config_net
 
         /// <summary>
         /// Writes one wrapper element per data type even when the type has no items, and collects
-        /// each item's links. An error is logged and the wrapper is still closed, so the document
-        /// stays well-formed on the outer levels.
+        /// each item's links. An error is logged and passed on to Save, which then keeps
+        /// project.xml.
         /// </summary>
         private void SavePart(int _itemType, XmlWriter _xml, String _tag, List<CObjectLink> _linkList)
         {
@@ -1114,6 +1132,7 @@ namespace de.welvavia.config_net
             catch (Exception x)
             {
                 CLog.Error.Log("#error.project.savexml", x);
+                throw;
             }
 
             _xml.WriteEndElement();

@@ -129,7 +129,7 @@ namespace de.welvavia.config_net
     /// </summary>
     public void LoadProject(string _hs3File)
     {
-      CHsProject.Project = new CHsProject();
+      CHsProject.Project = new CHsProject(this);
       CHsProject.Project.Open(_hs3File);
       CHsProject.Project.OnProjectChanged = Project_OnProjectChanged;
       CHsProject.Project.OnHS3Changed = Project_OnHS3Changed;

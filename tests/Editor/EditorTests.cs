@@ -31,11 +31,13 @@ namespace Tests.Editor
             }
         }
 
-        /// <summary>Opens a copy of the sample with the installed content of _quad (default stubs/quad).</summary>
-        FDock Open(string _transferLog = null, string _quad = null)
+        /// <summary>Opens a copy of the sample, its project.xml changed by _edit, with the installed content of _quad (default stubs/quad).</summary>
+        FDock Open(string _transferLog = null, string _quad = null, Func<string, string> _edit = null)
         {
             myDir = Path.Combine(Path.GetTempPath(), "ed_" + Guid.NewGuid().ToString("N"));
             Copy(Path.Combine(ConverterTests.Repo, "stubs", "sample", "editor"), myDir);
+            string project = Path.Combine(myDir, "home", "quadconfig", "project.xml");
+            if (_edit != null) File.WriteAllText(project, _edit(File.ReadAllText(project)));
             if (_transferLog != null)
             {
                 Directory.CreateDirectory(Path.Combine(myDir, "home", "quadconfig", "transfer"));
@@ -294,13 +296,13 @@ namespace Tests.Editor
             }
         }
 
-        /// <summary>Acts on the dialog of type T once the grid has opened it (it is modal).</summary>
+        /// <summary>Acts on the modal dialog of type T once it is open (T Form: also a message box).</summary>
         static void OnDialog<T>(Action<T> _act) where T : Form
         {
             Timer t = new Timer { Interval = 100 };
             t.Tick += delegate
             {
-                T dlg = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                T dlg = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Modal);
                 if (dlg == null) return;
                 t.Stop();
                 _act(dlg);
@@ -450,6 +452,80 @@ namespace Tests.Editor
             string home = ConverterTests.Convert("submit", s => xml, plugins);
             Assert.Contains("<state>0</state>", File.ReadAllText(Path.Combine(home, "quadconfig", "transfer", "transfer.log")));
             Assert.Contains("<myko id=\"100\" />", File.ReadAllText(Path.Combine(home, "hsupload", "quad", "plugins", "project", "quadservice_67.xml")));
+        }
+
+        /// <summary>
+        /// An item that fails while the project is written, and a project.xml that could be read
+        /// only in part (its counter missing), leave project.xml as it was.
+        /// </summary>
+        [Fact]
+        public void FailedSaveAndPartlyReadProjectKeepTheFile()
+        {
+            FDock form = Open();
+            string file = Path.Combine(myDir, "home", "quadconfig", "project.xml");
+            string before = File.ReadAllText(file);
+            try
+            {
+                TreeNode room = Node(View(form, CQuadRoom.DataType).Nodes, "Living room");
+                CMyGrid grid = Row(form, room, 10);
+                Find<TextBox>(grid, true).Text = "Kitchen\u0001";
+                grid.SelectAndFocusProperty(grid.FindProperty(13), true);
+                Assert.Equal(before, Save(form));
+            }
+            finally
+            {
+                form.Close();
+            }
+
+            form = Open(null, null, s => s.Replace("<info mid=\"70\" ", "<info "));
+            file = Path.Combine(myDir, "home", "quadconfig", "project.xml");
+            before = File.ReadAllText(file);
+            try
+            {
+                bool refused = false;
+                OnDialog<Form>(d => refused = true);
+                Assert.Equal(before, Save(form));
+                Assert.True(refused);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The host renames a new export onto the old one: the window's thread reloads it and its
+        /// new object is an export object. An export that can't be read keeps the objects.
+        /// </summary>
+        [Fact]
+        public void RenamedExportIsReloadedOnTheWindowThread()
+        {
+            FDock form = Open();
+            try
+            {
+                string hs3 = Path.Combine(myDir, "home.hs3");
+                File.Move(hs3, hs3 + ".old");
+                CHsProject.Project.ReloadHS3();
+                Assert.NotNull(CHsProject.Project.GetHs3Item(100));
+
+                File.WriteAllText(hs3, File.ReadAllText(hs3 + ".old").Replace("<@END>", "11002|102|EIB\\Licht\\Kueche|0|0|0|1||||||||1/1/2|1|0|1|1||0|0\r\n<@END>"));
+                int thread = 0;
+                CHsProject.Project.OnHS3Changed += delegate { thread = System.Threading.Thread.CurrentThread.ManagedThreadId; };
+                // Mono's watcher reports a rename as deleted and created; the rename is raised here
+                // from a thread of its own, as the watcher raises it on Windows.
+                System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                FileSystemWatcher watcher = (FileSystemWatcher)typeof(CHsProject).GetField("_WatchProject", hidden).GetValue(CHsProject.Project);
+                System.Threading.Thread raise = new System.Threading.Thread(() => typeof(FileSystemWatcher).GetMethod("OnRenamed", hidden)
+                    .Invoke(watcher, new object[] { new RenamedEventArgs(WatcherChangeTypes.Renamed, myDir, "home.hs3", "home.hs3.new") }));
+                raise.Start();
+                Pump(() => thread != 0);
+                Assert.Equal(System.Threading.Thread.CurrentThread.ManagedThreadId, thread);
+                Assert.NotNull(CHsProject.Project.GetHs3Item(102));
+            }
+            finally
+            {
+                form.Close();
+            }
         }
 
         [Fact]
